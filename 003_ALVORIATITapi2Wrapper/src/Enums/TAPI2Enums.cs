@@ -1,0 +1,153 @@
+using System;
+
+namespace ALVORIA.TI.Tapi2Wrapper.Enums
+{
+	/// <summary>
+	/// The TAPI 2 constants used by the wrapper, with the values that TAPI documents.
+	/// </summary>
+	public sealed class TAPI2Enums
+	{
+		public enum LineErrReturn : uint
+		{
+			LINEERR_OK = 0,
+			LINEERR_BADDEVICEID = 0x80000002,
+			LINEERR_INCOMPATIBLEAPIVERSION = 0x8000000C,
+			LINEERR_INVALADDRESS = 0x80000010,
+			LINEERR_INVALCALLHANDLE = 0x80000018,
+			LINEERR_INVALCALLPRIVILEGE = 0x8000001A,
+			LINEERR_INVALCALLSTATE = 0x8000001C,
+			LINEERR_INVALLINEHANDLE = 0x8000002B,
+			LINEERR_STRUCTURETOOSMALL = 0x8000004D
+		}
+
+		public enum LineInitializeOption : uint
+		{
+			LINEINITIALIZEEXOPTION_USEHIDDENWINDOW = 0x00000001
+		}
+
+		[Flags]
+		public enum LineCallPrivilege : uint
+		{
+			LINECALLPRIVILEGE_NONE = 0x00000001,
+			LINECALLPRIVILEGE_MONITOR = 0x00000002,
+			LINECALLPRIVILEGE_OWNER = 0x00000004
+		}
+
+		[Flags]
+		public enum LineMediaMode : uint
+		{
+			LINEMEDIAMODE_INTERACTIVEVOICE = 0x00000004
+		}
+
+		public enum StringFormat : uint
+		{
+			STRINGFORMAT_ASCII = 0x00000001,
+			STRINGFORMAT_DBCS = 0x00000002,
+			STRINGFORMAT_UNICODE = 0x00000003,
+			STRINGFORMAT_BINARY = 0x00000004
+		}
+
+		[Flags]
+		public enum LineAddressMode : uint
+		{
+			LINEADDRESSMODE_ADDRESSID = 0x00000001
+		}
+
+		[Flags]
+		public enum LineBearerMode : uint
+		{
+			LINEBEARERMODE_VOICE = 0x00000001
+		}
+
+		[Flags]
+		public enum LineFeature : uint
+		{
+			LINEFEATURE_MAKECALL = 0x00000008
+		}
+
+		[Flags]
+		public enum LineCallParamFlags : uint
+		{
+			LINECALLPARAMFLAGS_NOHOLDCONFERENCE = 0x00000008
+		}
+
+		public enum TapiEvent : uint
+		{
+			LINE_ADDRESSSTATE = 0,
+			LINE_CALLINFO = 1,
+			LINE_CALLSTATE = 2,
+			LINE_CLOSE = 3,
+			LINE_DEVSPECIFIC = 4,
+			LINE_DEVSPECIFICFEATURE = 5,
+			LINE_GATHERDIGITS = 6,
+			LINE_GENERATE = 7,
+			LINE_LINEDEVSTATE = 8,
+			LINE_MONITORDIGITS = 9,
+			LINE_MONITORMEDIA = 10,
+			LINE_MONITORTONE = 11,
+			LINE_REPLY = 12,
+			LINE_REQUEST = 13,
+			PHONE_BUTTON = 14,
+			PHONE_CLOSE = 15,
+			PHONE_DEVSPECIFIC = 16,
+			PHONE_REPLY = 17,
+			PHONE_STATE = 18,
+			LINE_CREATE = 19,
+			PHONE_CREATE = 20,
+			LINE_AGENTSPECIFIC = 21,
+			LINE_AGENTSTATUS = 22,
+			LINE_APPNEWCALL = 23,
+			LINE_PROXYREQUEST = 24,
+			LINE_REMOVE = 25,
+			PHONE_REMOVE = 26
+		}
+
+		[Flags]
+		public enum LineCallState : uint
+		{
+			LINECALLSTATE_IDLE = 0x00000001,
+			LINECALLSTATE_OFFERING = 0x00000002,
+			LINECALLSTATE_ACCEPTED = 0x00000004,
+			LINECALLSTATE_DIALTONE = 0x00000008,
+			LINECALLSTATE_DIALING = 0x00000010,
+			LINECALLSTATE_RINGBACK = 0x00000020,
+			LINECALLSTATE_BUSY = 0x00000040,
+			LINECALLSTATE_SPECIALINFO = 0x00000080,
+			LINECALLSTATE_CONNECTED = 0x00000100,
+			LINECALLSTATE_PROCEEDING = 0x00000200,
+			LINECALLSTATE_ONHOLD = 0x00000400,
+			LINECALLSTATE_CONFERENCED = 0x00000800,
+			LINECALLSTATE_ONHOLDPENDCONF = 0x00001000,
+			LINECALLSTATE_ONHOLDPENDTRANSFER = 0x00002000,
+			LINECALLSTATE_DISCONNECTED = 0x00004000,
+			LINECALLSTATE_UNKNOWN = 0x00008000
+		}
+
+		[Flags]
+		public enum LineCallInfoState : uint
+		{
+		}
+
+		[Flags]
+		public enum LineCallFeature : uint
+		{
+			LINECALLFEATURE_BLINDTRANSFER = 0x00000008
+		}
+
+		[Flags]
+		public enum LineCallOrigin : uint
+		{
+		}
+
+		[Flags]
+		public enum LineCallReason : uint
+		{
+			LINECALLREASON_CALLCOMPLETION = 0x00000080
+		}
+
+		[Flags]
+		public enum LineCallPartyID : uint
+		{
+		}
+	}
+}
