@@ -459,6 +459,7 @@ namespace ALVORIA.KDTeleWrapper
                 if (kdPhone == null)
                 {
                     kdPhone = new KDPhoneClass();
+                    kdPhone.OnControlEvents += kdPhone_OnControlEvents;
                     kdPhone.LicenseName = "<LICENSE_NAME>";
                     kdPhone.LicenseKey = "<LICENSE_KEY>";
                     kdPhone.AutoDisconnect = false;
@@ -507,6 +508,7 @@ namespace ALVORIA.KDTeleWrapper
             {
 
                 kdPhone = new KDPhoneClass();
+                kdPhone.OnControlEvents += kdPhone_OnControlEvents;
                 kdPhone.LicenseName = "<LICENSE_NAME>";
                 kdPhone.LicenseKey = "<LICENSE_KEY>";
                 kdPhone.AutoDisconnect = false;
@@ -802,6 +804,16 @@ namespace ALVORIA.KDTeleWrapper
                 RaiseOnUserNotify("LineRegisterFailed", "(" + ex.Message + ")", true);
             }
             return false;
+        }
+
+        /// <summary>
+        /// Activates the control's line of that index; true when the control accepts it.
+        /// </summary>
+        public bool ActivateLine(int inDeviceID)
+        {
+            int result = kdPhone.OpenLine(inDeviceID);
+            RaiseOnLog("Activating line " + inDeviceID + " returned " + result);
+            return result == 0;
         }
 
         /// <summary>

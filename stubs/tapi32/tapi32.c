@@ -307,6 +307,7 @@ static void translate(const char *in, char *out, size_t len)
 	for (const char *p = in + n; *p && k < 63; p++)
 		if ((*p >= '0' && *p <= '9') || *p == '*' || *p == '#') sub[k++] = *p;
 	sub[k] = 0;
+	if (!k) { snprintf(out, len, "%s", in); return; }
 	if (!strcmp(cc, cfg.country) && !strcmp(area, cfg.area)) snprintf(out, len, "%s%s", cfg.outside, sub);
 	else if (!strcmp(cc, cfg.country)) snprintf(out, len, "%s0%s%s", cfg.outside, area, sub);
 	else snprintf(out, len, "%s00%s%s%s", cfg.outside, cc, area, sub);

@@ -21,6 +21,7 @@ namespace ALVORIA.KDTeleWrapper.Interfaces
         string Decrypt(string cypherText, string password);
         string Encrypt(string clearText, string password);
         bool IsDebugActive();
+        bool CopyRawNumberToClipboardIfCallingRuleFails();
     }
 
 }
