@@ -72,8 +72,8 @@ public class KDTeleCtrlTests : IDisposable
 		Assert.Equal("77", handler.ExtensionSequence);
 		Assert.True(StandIn.WaitFor(() => plugin.CallActive));
 		Assert.True(Saw(plugin.ExternalCallHandle + " " + LineCallState.LINECALLSTATE_CONNECTED));
+		Assert.True(Saw(plugin.ExternalCallHandle + " info ///0301234/"));
 		Assert.Contains("new " + plugin.ExternalCallHandle, seen);
-		Assert.Contains(plugin.ExternalCallHandle + " info ///0301234/", seen);
 		Assert.Equal("0301234", plugin.GetInitialCalledData());
 		Assert.Equal("KDTele dial 0301234\n", StandIn.Log);
 	}

@@ -1,6 +1,10 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using System.Reflection;
 using System.Threading;
+using System.Windows.Forms;
+using Microsoft.Win32;
 using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
@@ -11,20 +15,30 @@ using Xunit;
 /// </summary>
 static class StandIn
 {
-	public static readonly string FarEnd = Path.Combine(Path.GetTempPath(), "telephony-tests-" + Environment.UserName);
+	static readonly string Folder = Path.Combine(Path.GetTempPath(), "telephony-tests-" + Environment.UserName);
+	static int resets;
+
+	/// <summary>The far end of the current test; each test has its own, so no stand-in of an earlier test answers.</summary>
+	public static string FarEnd { get; private set; }
 
 	static StandIn()
 	{
-		Directory.CreateDirectory(FarEnd);
-		string settings = Path.Combine(FarEnd, "telephony.ini");
-		File.WriteAllText(settings, "Lines=Test Line A;Test Line B\nCountry=49\nAreaCode=89\nOutsideAccess=0\nFarEnd=" + FarEnd + "\n");
-		Environment.SetEnvironmentVariable("TELEPHONY_SETTINGS", settings);
+		if (Directory.Exists(Folder)) Directory.Delete(Folder, true);
+		RegistryKey locations = Registry.LocalMachine.CreateSubKey(@"Software\Microsoft\Windows\CurrentVersion\Telephony\Locations");
+		locations.SetValue("CurrentID", "1");
+		RegistryKey location = locations.CreateSubKey("Location1");
+		location.SetValue("Country", "49");
+		location.SetValue("AreaCode", "89");
+		location.SetValue("OutsideAccess", "0");
 	}
 
 	public static void Reset()
 	{
-		foreach (string name in new[] { "farend.log", "incoming", "hangup" })
-			File.Delete(Path.Combine(FarEnd, name));
+		FarEnd = Path.Combine(Folder, (++resets).ToString());
+		Directory.CreateDirectory(FarEnd);
+		string settings = Path.Combine(FarEnd, "telephony.ini");
+		File.WriteAllText(settings, "Lines=Test Line A;Test Line B\nCountry=49\nAreaCode=89\nOutsideAccess=0\nFarEnd=" + FarEnd + "\n");
+		Environment.SetEnvironmentVariable("TELEPHONY_SETTINGS", settings);
 	}
 
 	public static void Ring(string caller) { File.WriteAllText(Path.Combine(FarEnd, "incoming"), caller); }
@@ -34,6 +48,26 @@ static class StandIn
 	public static string Log
 	{
 		get { string path = Path.Combine(FarEnd, "farend.log"); return File.Exists(path) ? File.ReadAllText(path) : ""; }
+	}
+
+	/// <summary>Runs the action, closing each message box it shows; returns what they said.</summary>
+	public static List<string> AnswerDialogs(Action action)
+	{
+		List<string> said = new List<string>();
+		System.Windows.Forms.Timer timer = new System.Windows.Forms.Timer { Interval = 100 };
+		timer.Tick += delegate
+		{
+			foreach (Form form in new List<Form>(System.Linq.Enumerable.OfType<Form>(Application.OpenForms)))
+				if (form.Modal)
+				{
+					foreach (FieldInfo field in form.GetType().GetFields(BindingFlags.NonPublic | BindingFlags.Instance))
+						if (field.FieldType == typeof(string)) said.Add((string)field.GetValue(form));
+					form.Close();
+				}
+		};
+		timer.Start();
+		try { action(); } finally { timer.Stop(); }
+		return said;
 	}
 
 	/// <summary>Waits up to five seconds for the condition, running the message loop meanwhile.</summary>

@@ -555,7 +555,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
             {
                 registryRoot = value;
                 const_callInfoRegKey = registryRoot;
-                const_tapiRegKey = const_tapiRegKey;
+                const_tapiRegKey = registryRoot;
             }
         }
 
