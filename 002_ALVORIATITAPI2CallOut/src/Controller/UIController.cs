@@ -275,7 +275,7 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
           IntPtr callID = IntPtr.Zero;
           if (tapiLine != null)
           {
-            this.Tapi2Wrapper.DialNumber(tapiLine, decryptedNumber, ref callID);
+            this.Tapi2Wrapper.DialNumber(tapiLine, decryptedNumber, out callID);
           }
           // Reached even when no matching line was found, so the method returns true without
           // dialing.
