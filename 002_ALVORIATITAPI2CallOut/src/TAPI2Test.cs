@@ -96,7 +96,7 @@ namespace ALVORIA.TI.TAPI2CallOut
             bool blnReturn = false;
             try
             {
-                string key = "<encryption-key>";
+                string key = "YOUR_ENCRYPTION_KEY";
                 string encr = CryptoService.Encrypt(callNumber, key);
                 blnReturn = UIController.Instance.InitiateOutboundCall(encr, false);
             }

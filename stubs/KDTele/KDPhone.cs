@@ -178,10 +178,11 @@ namespace KDTele
 			lock (events)
 			{
 				if (activeLine < 0) return (int)ErrorCodes.PH_ERR_NOLINE;
-				if (call != 0) return (int)ErrorCodes.PH_ERR_CALLACTIVE;
+				if (call != 0 && !remoteDisconnected) return (int)ErrorCodes.PH_ERR_CALLACTIVE;
 				call = nextHandle++;
 				party = number;
 				connected = true;
+				offering = remoteDisconnected = false;
 				Log("dial " + number);
 				Raise(TxKDPhoneEvents.PH_E_ONDIALTONE, call, 0, 0, number);
 				State(TxCallState.PH_CLS_CONNECTING, call);
