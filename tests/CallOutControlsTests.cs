@@ -22,11 +22,11 @@ public class CallOutControlsTests
 		container.AddItem("two", steps, "Fail");
 		container.AddItem("three", steps, "Throw");
 		Assert.True(container.RunTests(new[] { 0 }));
-		Assert.Equal("passed", ((ucCheckItem)container.Items[0]).Result);
+		Assert.Equal("passed", ((ucCheckItem)container.Items[0]).Controls[1].Text);
 		Assert.False(container.RunTests(new[] { 0, 1 }));
-		Assert.Equal("failed", ((ucCheckItem)container.Items[1]).Result);
+		Assert.Equal("failed", ((ucCheckItem)container.Items[1]).Controls[1].Text);
 		Assert.False(container.RunTests(new[] { 2 }));
-		Assert.Equal("failed", ((ucCheckItem)container.Items[2]).Result);
+		Assert.Equal("failed", ((ucCheckItem)container.Items[2]).Controls[1].Text);
 		List<ucCheckItem> clicked = new List<ucCheckItem>();
 		container.OnButtonClicked += item => clicked.Add(item);
 		((ucCheckItem)container.Items[1]).IsButtonVisible = true;

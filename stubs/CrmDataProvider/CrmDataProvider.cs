@@ -21,13 +21,10 @@ namespace CrmDataProvider
 {
 	public class ManagedConnection
 	{
-		public Titan.Settings.eProduct Product { get; private set; }
-		public Titan.Settings.eProductType ProductType { get; private set; }
-
 		/// <summary>Hands out a connection object for the product; nothing is opened.</summary>
 		public static ManagedConnection GetManagedConnection(Titan.Settings.eProduct product, Titan.Settings.eProductType productType)
 		{
-			return new ManagedConnection { Product = product, ProductType = productType };
+			return new ManagedConnection();
 		}
 	}
 }

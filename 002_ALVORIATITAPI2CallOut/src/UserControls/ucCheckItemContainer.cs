@@ -1,7 +1,6 @@
 using System;
 using System.Collections;
 using System.Drawing;
-using System.Reflection;
 using System.Windows.Forms;
 
 namespace ALVORIA.TI.TAPI2CallOut.UserControls
@@ -50,11 +49,6 @@ namespace ALVORIA.TI.TAPI2CallOut.UserControls
     {
       get { return testInstance; }
       set { testInstance = value; }
-    }
-
-    public string Result
-    {
-      get { return lblResult.Text; }
     }
 
     /// <summary>
