@@ -115,6 +115,10 @@ public class KDTeleCtrlTests : IDisposable
 		Assert.Null(handler.ExtensionSequence);
 		Assert.True(Saw("0 " + LineCallState.LINECALLSTATE_IDLE));
 		Assert.Equal("KDTele answer 0301234\nKDTele hangup 0301234\n", StandIn.Log);
+		StandIn.Ring("0407777\tBob");
+		Assert.True(StandIn.WaitFor(() => plugin.CallActive));
+		Assert.True(Saw(plugin.ExternalCallHandle + " info 0407777/Bob///"));
+		Assert.Equal(";initialCallerID~0407777", plugin.GetInitialCallInfo());
 	}
 
 	[Fact]

@@ -111,8 +111,8 @@ namespace ALVORIA.KDTeleWrapper
         /// </summary>
         bool callOnHold = false;
         /// <summary>
-        /// First caller ID seen, because a caller-ID event fills it only while it is empty. Later
-        /// caller-ID events update lastCallerID only.
+        /// First caller ID of the call, because a caller-ID event fills it only while it is empty.
+        /// Later caller-ID events update lastCallerID only. The DISC and IDLE states clear it.
         /// </summary>
         string connectedCallerID = string.Empty;
         /// <summary>
@@ -1292,7 +1292,7 @@ namespace ALVORIA.KDTeleWrapper
                     break;
 
                 case TxKDPhoneEvents.PH_E_ONCALLERID:
-                    // The first caller ID is kept for GetInitialCallData and GetInitialCallInfo.
+                    // The call's first caller ID is kept for GetInitialCallData and GetInitialCallInfo.
                     // lastCallerID always follows the newest one.
                     if (connectedCallerID == string.Empty)
                         connectedCallerID = ParamStr1;
@@ -1391,15 +1391,17 @@ namespace ALVORIA.KDTeleWrapper
                             RaiseOnCallStateEvent(LineCallState.LINECALLSTATE_IDLE);
                             activeCallHandle = 0;
                             connectedCalledID = string.Empty;
+                            connectedCallerID = string.Empty;
                             break;
 
                         // Same handling as DISC: the hold flag is cleared, IDLE is raised under
-                        // the old handle, then the handle and the called ID are reset.
+                        // the old handle, then the handle and the caller and called IDs are reset.
                         case TxCallState.PH_CLS_IDLE:
                             callOnHold = false;
                             RaiseOnCallStateEvent(LineCallState.LINECALLSTATE_IDLE);
                             activeCallHandle = 0;
                             connectedCalledID = string.Empty;
+                            connectedCallerID = string.Empty;
                             break;
 
                         // A new incoming call takes over the handle only when no call is on hold.

@@ -32,6 +32,7 @@ static class Program
 {
 	static KDTeleCtrl plugin;
 	static Form host;
+	static IPluginConfiguration config;
 
 	[STAThread]
 	static void Main()
@@ -49,7 +50,7 @@ static class Program
 		plugin.OnLog += (p, msg) => Console.WriteLine(msg);
 		plugin.OnUserNotify += (p, msg, isError) => Console.WriteLine("notify: " + msg);
 		Console.WriteLine(plugin.PluginName + ": " + plugin.CurrentState);
-		Console.WriteLine("commands: lines, activate NAME, dial N[, PREDIAL], answer, drop, redirect N, dtmf D, translate N, state, setup, config, sim, button, quit");
+		Console.WriteLine("commands: lines, activate NAME, dial N[, PREDIAL], answer, drop, redirect N, dtmf D, translate N, state, setup, config, save, sim, button, quit");
 		new Thread(() =>
 		{
 			string input;
@@ -87,7 +88,13 @@ static class Program
 			case "translate": Console.WriteLine(plugin.ApplyWindowsCallingRules(arg)); break;
 			case "state": Console.WriteLine(plugin.CurrentState + ", call active: " + plugin.CallActive + ", handle " + plugin.CallHandle + ", first numbers: " + plugin.GetInitialCallInfo()); break;
 			case "setup": Show("Setup", plugin.GetSetupPlugin().UserCtrl()); break;
-			case "config": Show("Configuration", (Control)plugin.GetConfigControl()); break;
+			case "config": config = plugin.GetConfigControl(); Show("Configuration", (Control)config); break;
+			case "save":
+				if (config == null) { Console.WriteLine("open config first"); break; }
+				Console.WriteLine("changed: " + config.Changed);
+				if (config.Validate()) { config.Save(); Console.WriteLine("saved"); }
+				else Console.WriteLine("not valid, nothing saved");
+				break;
 			case "sim": plugin.ShowSimulator(); break;
 			case "button":
 				ucDialButton button = new ucDialButton();
