@@ -13,7 +13,7 @@ using ALVORIA.TI.TAPI2CallOut.UserControls;
 using Microsoft.Win32;
 using Xunit;
 
-public class CallOutJobsTests
+public class CallOutJobsTests : IDisposable
 {
 	const string Key = "YOUR_ENCRYPTION_KEY";
 
@@ -23,6 +23,9 @@ public class CallOutJobsTests
 		Registry.CurrentUser.CreateSubKey(CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot).SetValue("line_name", "Test Line B");
 		UIController.Instance.InitializeTapi2("");
 	}
+
+	/// <summary>The tool's own key stays as the program left it.</summary>
+	public void Dispose() { Registry.CurrentUser.OpenSubKey(CrmDataProvider.DPController.DPRegistryController.ApplicationRegistryRoot, true).DeleteValue("line_name", false); }
 
 	static T Field<T>(object owner, string name)
 	{

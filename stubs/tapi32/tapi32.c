@@ -1,9 +1,13 @@
 /*
  * Stand-in for the Windows telephony service (Tapi32.dll), built as libTapi32.so: the line*
  * functions that the TAPI 2 wrapper imports, with TAPI's struct layouts (as far as the wrapper
- * reads them), its dwTotalSize / dwNeededSize / dwUsedSize protocol and ASCII strings. Events go
- * through the callback given to lineInitializeEx, from one worker thread (started once and kept),
- * with 32-bit handles.
+ * reads them), its dwTotalSize / dwNeededSize / dwUsedSize protocol, ASCII strings and 32-bit handles.
+ * Events go through the callback given to lineInitializeEx. As Windows does through the hidden
+ * window of LINEINITIALIZEEXOPTION_USEHIDDENWINDOW, they reach the thread that called
+ * lineInitializeEx through its message loop: lineInitializeEx starts Tapi32Events.Start (the C#
+ * beside this file, Tapi32Events.dll beside this library) through Mono's embedding API; it posts
+ * each event to that thread's SynchronizationContext, or, where there is none, delivers it from a
+ * background thread of its own. lineShutdown stops the delivery to that application.
  * The lines, the dialing location and the far end's folder come from the settings file shared
  * with the KDTele stand-in (TELEPHONY_SETTINGS, else telephony.ini beside this library).
  * The far end: a number (tab, name) written to <FarEnd>/incoming rings the open line once;
@@ -106,15 +110,14 @@ typedef struct {
 #define MAXMSGS 256
 
 static struct { char lines[MAXLINES][128]; int nlines; char country[16], area[16], outside[16], farend[512]; } cfg;
-static struct { DWORD id; LINECALLBACK cb; } apps[MAXAPPS];
+typedef struct { DWORD dev, msg, p1, p2, p3; } MSG;
+/* Each application's queue: taken from head, handed to the delivery up to claimed, filled at tail. */
+static struct { DWORD id; LINECALLBACK cb; MSG msgs[MAXMSGS]; int head, claimed, tail; } apps[MAXAPPS];
 static struct { DWORD h, app, dev; } opened[MAXOPEN];
 typedef struct { DWORD h, line, dev, app, id, state, origin, connected; char caller[64], callerName[64], called[64]; } CALL;
 static CALL calls[MAXCALLS];
-static struct { DWORD app, dev, msg, p1, p2, p3; } msgs[MAXMSGS];
-static int msgHead, msgTail, running;
 static DWORD nextApp = 1, nextLine = 0x100, nextCall = 0x1000, nextRequest = 1, nextCallID = 1;
 static pthread_mutex_t lock = PTHREAD_MUTEX_INITIALIZER;
-static pthread_t worker;
 
 static void trim(char *s)
 {
@@ -166,16 +169,23 @@ static void farLog(const char *fmt, ...)
 	fclose(f);
 }
 
-/* Under the lock: queues a message; a call state also becomes the call's state. */
+static int findApp(DWORD app)
+{
+	for (int i = 0; i < MAXAPPS; i++)
+		if (app && apps[i].id == app) return i;
+	return -1;
+}
+
+/* Under the lock: queues a message for its application; a call state also becomes the call's state. */
 static void post(DWORD app, DWORD dev, DWORD msg, DWORD p1, DWORD p2, DWORD p3)
 {
 	if (msg == LINE_CALLSTATE)
 		for (int i = 0; i < MAXCALLS; i++)
 			if (calls[i].h == dev) calls[i].state = p1;
-	if ((msgTail + 1) % MAXMSGS == msgHead) return;
-	msgs[msgTail].app = app; msgs[msgTail].dev = dev; msgs[msgTail].msg = msg;
-	msgs[msgTail].p1 = p1; msgs[msgTail].p2 = p2; msgs[msgTail].p3 = p3;
-	msgTail = (msgTail + 1) % MAXMSGS;
+	int a = findApp(app);
+	if (a < 0 || (apps[a].tail + 1) % MAXMSGS == apps[a].head) return;
+	apps[a].msgs[apps[a].tail] = (MSG){ dev, msg, p1, p2, p3 };
+	apps[a].tail = (apps[a].tail + 1) % MAXMSGS;
 }
 
 static DWORD reply(DWORD app)
@@ -252,26 +262,54 @@ static void watchFarEnd(void)
 	}
 }
 
-static void *work(void *unused)
+/* Called by Tapi32Events: watches the far end and hands over the application's new messages
+ * (their count), or -1 once the application is shut down. */
+int tapiPending(DWORD app)
 {
-	for (;;) {
-		pthread_mutex_lock(&lock);
+	pthread_mutex_lock(&lock);
+	int a = findApp(app), n = -1;
+	if (a >= 0) {
 		watchFarEnd();
-		int have = msgHead != msgTail;
-		LINECALLBACK cb = NULL;
-		DWORD dev = 0, msg = 0, p1 = 0, p2 = 0, p3 = 0;
-		if (have) {
-			for (int i = 0; i < MAXAPPS; i++)
-				if (apps[i].id && apps[i].id == msgs[msgHead].app) cb = apps[i].cb;
-			dev = msgs[msgHead].dev; msg = msgs[msgHead].msg;
-			p1 = msgs[msgHead].p1; p2 = msgs[msgHead].p2; p3 = msgs[msgHead].p3;
-			msgHead = (msgHead + 1) % MAXMSGS;
-		}
-		pthread_mutex_unlock(&lock);
-		if (cb) cb(dev, msg, 0, p1, p2, p3);
-		usleep(have ? 20000 : 50000);
+		n = (apps[a].tail - apps[a].claimed + MAXMSGS) % MAXMSGS;
+		apps[a].claimed = apps[a].tail;
 	}
-	return NULL;
+	pthread_mutex_unlock(&lock);
+	return n;
+}
+
+/* Called by Tapi32Events, on the thread that gets the events: calls back with the oldest handed-over message. */
+void tapiDeliver(DWORD app)
+{
+	pthread_mutex_lock(&lock);
+	int a = findApp(app);
+	MSG m;
+	LINECALLBACK cb = NULL;
+	if (a >= 0 && apps[a].head != apps[a].claimed) {
+		m = apps[a].msgs[apps[a].head];
+		apps[a].head = (apps[a].head + 1) % MAXMSGS;
+		cb = apps[a].cb;
+	}
+	pthread_mutex_unlock(&lock);
+	if (cb) cb(m.dev, m.msg, 0, m.p1, m.p2, m.p3);
+}
+
+/* Runs Tapi32Events.Start(app) on the calling thread, through the embedding API of the Mono that runs the program. */
+static void startDelivery(DWORD app)
+{
+	char path[1024];
+	Dl_info info;
+	void *(*domainGet)(void) = dlsym(RTLD_DEFAULT, "mono_domain_get");
+	void *(*assemblyOpen)(void *, const char *) = dlsym(RTLD_DEFAULT, "mono_domain_assembly_open");
+	void *(*getImage)(void *) = dlsym(RTLD_DEFAULT, "mono_assembly_get_image");
+	void *(*classFromName)(void *, const char *, const char *) = dlsym(RTLD_DEFAULT, "mono_class_from_name");
+	void *(*getMethod)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
+	void *(*invoke)(void *, void *, void **, void **) = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
+	if (!domainGet || !assemblyOpen || !getImage || !classFromName || !getMethod || !invoke
+		|| !dladdr((void *)startDelivery, &info) || !strrchr(info.dli_fname, '/')) return;
+	snprintf(path, sizeof path, "%.*s/Tapi32Events.dll", (int)(strrchr(info.dli_fname, '/') - info.dli_fname), info.dli_fname);
+	void *assembly = assemblyOpen(domainGet(), path), *klass, *method, *exc = NULL, *args[] = { &app };
+	if (assembly && (klass = classFromName(getImage(assembly), "", "Tapi32Events")) && (method = getMethod(klass, "Start", 1)))
+		invoke(method, NULL, args, &exc);
 }
 
 /* The start of a TAPI variable-size structure: too small, or cleared with its needed size. */
@@ -322,10 +360,11 @@ LONG lineInitializeEx(HANDLE *lphLineApp, HANDLE hInstance, LINECALLBACK cb, con
 	while (i < MAXAPPS && apps[i].id) i++;
 	if (i == MAXAPPS) { pthread_mutex_unlock(&lock); return LINEERR_RESOURCEUNAVAIL; }
 	apps[i].id = nextApp++; apps[i].cb = cb;
+	apps[i].head = apps[i].claimed = apps[i].tail = 0;
 	*lphLineApp = apps[i].id;
 	*lpdwNumDevs = cfg.nlines;
-	if (!running) { running = 1; pthread_create(&worker, NULL, work, NULL); }
 	pthread_mutex_unlock(&lock);
+	startDelivery(*lphLineApp);
 	return 0;
 }
 
