@@ -15,13 +15,9 @@ static class Tapi32Events
 		SynchronizationContext context = SynchronizationContext.Current;
 		new Thread(() =>
 		{
-			try
-			{
-				for (int n; (n = tapiPending(app)) >= 0; Thread.Sleep(n > 0 ? 20 : 50))
-					for (; n > 0; n--)
-						if (context != null) context.Post(unused => tapiDeliver(app), null); else tapiDeliver(app);
-			}
-			catch (System.InvalidOperationException) { } // the thread's window is gone
+			for (int n; (n = tapiPending(app)) >= 0; Thread.Sleep(n > 0 ? 20 : 50))
+				for (; n > 0; n--)
+					if (context != null) context.Post(unused => tapiDeliver(app), null); else tapiDeliver(app);
 		}) { IsBackground = true, Name = "TAPI stand-in" }.Start();
 	}
 }

@@ -125,15 +125,23 @@ static void trim(char *s)
 	while (n && (s[n - 1] == '\n' || s[n - 1] == '\r' || s[n - 1] == ' ')) s[--n] = 0;
 }
 
+/* The path of a file beside this library; 0 where that folder cannot be told. */
+static int beside(char *path, size_t len, const char *name)
+{
+	Dl_info info;
+	if (!dladdr((void *)beside, &info) || !strrchr(info.dli_fname, '/')) return 0;
+	snprintf(path, len, "%.*s/%s", (int)(strrchr(info.dli_fname, '/') - info.dli_fname), info.dli_fname, name);
+	return 1;
+}
+
 static void readSettings(void)
 {
 	char path[1024] = "telephony.ini", line[1024];
-	Dl_info info;
 	const char *env = getenv("TELEPHONY_SETTINGS");
 	if (env && *env)
 		snprintf(path, sizeof path, "%s", env);
-	else if (dladdr((void *)readSettings, &info) && strrchr(info.dli_fname, '/'))
-		snprintf(path, sizeof path, "%.*s/telephony.ini", (int)(strrchr(info.dli_fname, '/') - info.dli_fname), info.dli_fname);
+	else
+		beside(path, sizeof path, "telephony.ini");
 	memset(&cfg, 0, sizeof cfg);
 	FILE *f = fopen(path, "r");
 	if (!f) return;
@@ -297,7 +305,6 @@ void tapiDeliver(DWORD app)
 static void startDelivery(DWORD app)
 {
 	char path[1024];
-	Dl_info info;
 	void *(*domainGet)(void) = dlsym(RTLD_DEFAULT, "mono_domain_get");
 	void *(*assemblyOpen)(void *, const char *) = dlsym(RTLD_DEFAULT, "mono_domain_assembly_open");
 	void *(*getImage)(void *) = dlsym(RTLD_DEFAULT, "mono_assembly_get_image");
@@ -305,8 +312,7 @@ static void startDelivery(DWORD app)
 	void *(*getMethod)(void *, const char *, int) = dlsym(RTLD_DEFAULT, "mono_class_get_method_from_name");
 	void *(*invoke)(void *, void *, void **, void **) = dlsym(RTLD_DEFAULT, "mono_runtime_invoke");
 	if (!domainGet || !assemblyOpen || !getImage || !classFromName || !getMethod || !invoke
-		|| !dladdr((void *)startDelivery, &info) || !strrchr(info.dli_fname, '/')) return;
-	snprintf(path, sizeof path, "%.*s/Tapi32Events.dll", (int)(strrchr(info.dli_fname, '/') - info.dli_fname), info.dli_fname);
+		|| !beside(path, sizeof path, "Tapi32Events.dll")) return;
 	void *assembly = assemblyOpen(domainGet(), path), *klass, *method, *exc = NULL, *args[] = { &app };
 	if (assembly && (klass = classFromName(getImage(assembly), "", "Tapi32Events")) && (method = getMethod(klass, "Start", 1)))
 		invoke(method, NULL, args, &exc);
