@@ -52,6 +52,6 @@ public class CallOutControlsTests
 		Assert.Equal(new[] { "0 first", "5 fifth", "6 hidden" }, activated);
 		progress.RemoveItem(5);
 		Assert.Equal(2, progress.ProgressItem.Count);
-		Assert.Equal(5, progress.LastIndex);
+		Assert.Equal(7, progress.AddItem("seventh").Index);
 	}
 }

@@ -59,6 +59,13 @@ public class CallOutJobsTests : IDisposable
 	public void TheTapi2CallOutDecryptsWithTheKeyItWasEncryptedWith()
 	{
 		Assert.Equal("0301234", CryptoService.Decrypt(CryptoService.Encrypt("0301234", Key), Key));
+		string clear = Path.Combine(StandIn.FarEnd, "clear"), encrypted = Path.Combine(StandIn.FarEnd, "encrypted"), decrypted = Path.Combine(StandIn.FarEnd, "decrypted");
+		File.WriteAllText(clear, "0301234");
+		File.WriteAllText(encrypted, new string('x', 100));
+		File.WriteAllText(decrypted, new string('x', 100));
+		CryptoService.Encrypt(clear, encrypted, Key);
+		CryptoService.Decrypt(encrypted, decrypted, Key);
+		Assert.Equal("0301234", File.ReadAllText(decrypted));
 		TAPI2Test test = new TAPI2Test(new TextBox()) { CallNumber = "0301234" };
 		Assert.True(test.RunCallOut());
 		Assert.Equal("TAPI dial 0301234\n", StandIn.Log);
@@ -68,7 +75,6 @@ public class CallOutJobsTests : IDisposable
 	public void InitiateOutboundCallPreparesLongNumbersOnly()
 	{
 		Assert.True(UIController.Instance.InitiateOutboundCall(CryptoService.Encrypt("+49 89 12345", Key), true));
-		UIController.Instance.InitializeTapi2("");
 		Assert.True(UIController.Instance.InitiateOutboundCall(CryptoService.Encrypt("123", Key), true));
 		Assert.Equal("TAPI dial 012345\nTAPI dial 123\n", StandIn.Log);
 	}

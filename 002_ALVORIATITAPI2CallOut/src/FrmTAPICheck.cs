@@ -973,13 +973,12 @@ namespace ALVORIA.TI.TAPI2CallOut{
 				string savePath = Application.StartupPath;
 				savePath+="\\log.txt";
 				// CreateText overwrites any existing log.txt in the startup folder.
-				System.IO.StreamWriter sw = System.IO.File.CreateText(savePath);
+				using System.IO.StreamWriter sw = System.IO.File.CreateText(savePath);
 				sw.Write(this.textBox1.Text);
 				sw.Close();
                 if (UIController.Instance.DebugMode) UIController.Instance.DebugMsg("[SAVE] File saved in " + savePath);
             } catch(Exception ex) {
-                // Save errors are reported only in debug mode. Otherwise they pass silently.
-                if (UIController.Instance.DebugMode) UIController.Instance.DebugMsg("[ERROR]"+ex.Message);
+                UIController.Instance.ReportUserrelevantError("[ERROR]"+ex.Message);
             }
         }
 		

@@ -181,16 +181,17 @@ namespace ALVORIA.TI.TAPI2CallOut
         try
         {
             // With the interrupt-outbound flag set, the registry outside-access prefix is passed
-            // along with the number; otherwise the number is dialed alone. Any exception gives
-            // false, and nothing is logged.
+            // along with the number; otherwise the number is dialed alone. Any exception is logged
+            // and gives false.
             if (UIController.Instance.InterruptOutBound)
                 kdTeleWrapper.MakeCall(callNumber, RegistryController.Instance.OutsideAccess);
             else
                 kdTeleWrapper.MakeCall(callNumber);
             return true;
         } //end try
-        catch
+        catch (Exception ex)
         {
+            UIController.Instance.DebugMsg("[ERROR] " + ex.Message);
         } //end catch
 
         return false;

@@ -100,7 +100,7 @@ namespace ALVORIA.TI.TAPI2CallOut
                 string encr = CryptoService.Encrypt(callNumber, key);
                 blnReturn = UIController.Instance.InitiateOutboundCall(encr, false);
             }
-            catch{}
+            catch (System.Exception ex) { UIController.Instance.DebugMsg("[ERROR] " + ex.Message); }
             return blnReturn;
         }
 

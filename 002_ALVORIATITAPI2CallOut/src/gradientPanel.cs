@@ -69,7 +69,7 @@ namespace ALVORIA.TI.TAPI2CallOut
     return;
 
    // Draw gradient
-   LinearGradientBrush br = new LinearGradientBrush(
+   using LinearGradientBrush br = new LinearGradientBrush(
     this.ClientRectangle, gradColor1,
     gradColor2, (float)0.0, false);
 

@@ -152,9 +152,10 @@ namespace ALVORIA.TI.TAPI2CallOut
       {
         pnlSteps.Controls.Remove(myItem);
         ProgressItem.Remove(myItem);
-        // The last index is decremented even when the removed item was not the last one, so a
-        // later automatic index can repeat an existing one.
-        lastIndex--;
+        // Only removing the last item frees its index, so an automatic index never repeats one in use.
+        if (myItem.Index == lastIndex)
+          lastIndex--;
+        myItem.Dispose();
       }
     }
   }

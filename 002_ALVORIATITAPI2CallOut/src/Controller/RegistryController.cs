@@ -76,7 +76,7 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
     /// </summary>
     private string ReadRegistryKey(string keyName)
     {
-      RegistryKey key = Registry.CurrentUser.OpenSubKey(const_callInfoRegKey);
+      using RegistryKey key = Registry.CurrentUser.OpenSubKey(const_callInfoRegKey);
       if (key != null)
       {
         if (key.GetValue(keyName) != null)
@@ -99,7 +99,7 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
     /// </summary>
     internal void WriteRegistryKey(string keyName, string inValue)
     {
-      RegistryKey key = Registry.CurrentUser.CreateSubKey(const_callInfoRegKey);
+      using RegistryKey key = Registry.CurrentUser.CreateSubKey(const_callInfoRegKey);
       if (key != null)
       {
         key.SetValue(keyName, inValue);
@@ -112,7 +112,7 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
 
     internal void WriteRegistryKey(string keyName, string inValue, string path)
     {
-      RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
+      using RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
       if (key != null)
       {
         key.SetValue(keyName, inValue);
@@ -128,7 +128,7 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
     /// </summary>
     public string ReadRegistryKey(string keyName, string path)
     {
-      RegistryKey key = Registry.CurrentUser.OpenSubKey(path);
+      using RegistryKey key = Registry.CurrentUser.OpenSubKey(path);
       if (key != null)
       {
         if (key.GetValue(keyName) != null)

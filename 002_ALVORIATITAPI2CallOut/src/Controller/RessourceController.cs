@@ -35,7 +35,7 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
       bool found = false;
       string reqName = inName;
       for (int i = 0; i < embeddedFiles.Length; i++)
-        if (embeddedFiles[i].ToUpper() == ("WordMailMergeDataProvider."+inName).ToUpper())
+        if (embeddedFiles[i].ToUpper() == ("ALVORIA.TI.TAPI2CallOut."+inName).ToUpper())
         {
           found = true;
           reqName = embeddedFiles[i];

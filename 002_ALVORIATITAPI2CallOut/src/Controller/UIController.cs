@@ -14,8 +14,8 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
     static readonly UIController instance = new UIController();
 
     /// <summary>
-    /// Lazily creates the wrapper; it is shut down after each dial, and the next access reuses that
-    /// shut-down instance instead of making a new one.
+    /// Lazily creates the wrapper; it is shut down after each dial, and the next access makes a new
+    /// one.
     /// </summary>
     public ALVORIA.TI.Tapi2Wrapper.TAPI2Wrapper Tapi2Wrapper
     {
@@ -273,14 +273,15 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
           string lineName = RegistryController.Instance.RegisteredLineName;
           ALVORIA.TI.Tapi2Wrapper.TAPI2Line tapiLine = this.Tapi2Wrapper.GetLineByFilter(lineName);
           IntPtr callID = IntPtr.Zero;
+          ALVORIA.TI.Tapi2Wrapper.TAPI2Call call = null;
           if (tapiLine != null)
           {
-            this.Tapi2Wrapper.DialNumber(tapiLine, decryptedNumber, out callID);
+            call = this.Tapi2Wrapper.DialNumber(tapiLine, decryptedNumber, out callID);
           }
-          // Reached even when no matching line was found, so the method returns true without
-          // dialing.
+          // GetLineByFilter throws when no line matches; a call that was not placed gives false.
           tapi2Wrapper.ShutDown();
-          return true;
+          tapi2Wrapper = null;
+          return call != null;
         }
       }
       catch (Exception ex)

@@ -54,10 +54,10 @@ namespace ALVORIA.TI.TAPI2CallOut.Cryptographie
         public static void Encrypt(string fileIn, 
             string fileOut, string Password) 
         { 
-            FileStream fsIn = new FileStream(fileIn, 
+            using FileStream fsIn = new FileStream(fileIn, 
                 FileMode.Open, FileAccess.Read); 
-            FileStream fsEncrypted = new FileStream(fileOut, 
-                FileMode.OpenOrCreate, FileAccess.Write); 
+            using FileStream fsEncrypted = new FileStream(fileOut, 
+                FileMode.Create, FileAccess.Write); 
             PasswordDeriveBytes PassPhrase = new PasswordDeriveBytes(Password, 
                 new byte[] { 0x00, 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 
                     0x08, 0x09, 0x0a, 0x0b, 0x0c }); 
@@ -118,10 +118,10 @@ namespace ALVORIA.TI.TAPI2CallOut.Cryptographie
         public static void Decrypt(string fileIn, 
             string fileOut, string Password) 
         { 
-            FileStream fsIn = new FileStream(fileIn, 
+            using FileStream fsIn = new FileStream(fileIn, 
                 FileMode.Open, FileAccess.Read); 
-            FileStream fsDecrypted = new FileStream(fileOut, 
-                FileMode.OpenOrCreate, FileAccess.Write); 
+            using FileStream fsDecrypted = new FileStream(fileOut, 
+                FileMode.Create, FileAccess.Write); 
             PasswordDeriveBytes PassPhrase = new PasswordDeriveBytes(Password, new byte[] 
                 { 0x00, 0x01, 0x02, 0x03, 0x04, 0x05, 0x06, 0x07, 0x08, 0x09, 0x0a, 0x0b, 0x0c }); 
             Rijndael RijndaelAlg = Rijndael.Create(); 
