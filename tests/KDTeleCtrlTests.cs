@@ -84,6 +84,11 @@ public class KDTeleCtrlTests : IDisposable
 		plugin.ActivateLine("Test Line A");
 		plugin.MakeCall("0301234", "0");
 		Assert.Equal("KDTele dial 0\nKDTele digits 301234\n", StandIn.Log);
+		plugin.DropCall();
+		plugin.ShutDown();
+		plugin.Initialize(null);
+		plugin.MakeCall("0407777", "0");
+		Assert.EndsWith("KDTele dial 0\nKDTele digits 407777\n", StandIn.Log);
 	}
 
 	[Fact]
@@ -119,6 +124,10 @@ public class KDTeleCtrlTests : IDisposable
 		Assert.True(StandIn.WaitFor(() => plugin.CallActive));
 		Assert.True(Saw(plugin.ExternalCallHandle + " info 0407777/Bob///"));
 		Assert.Equal(";initialCallerID~0407777", plugin.GetInitialCallInfo());
+		plugin.DropCall();
+		Assert.True(plugin.MakeCall("0777"));
+		Assert.True(StandIn.WaitFor(() => plugin.CallActive));
+		Assert.True(Saw(plugin.ExternalCallHandle + " info ////"));
 	}
 
 	[Fact]

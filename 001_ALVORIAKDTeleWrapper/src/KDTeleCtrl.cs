@@ -112,7 +112,7 @@ namespace ALVORIA.KDTeleWrapper
         bool callOnHold = false;
         /// <summary>
         /// First caller ID of the call, because a caller-ID event fills it only while it is empty.
-        /// Later caller-ID events update lastCallerID only. The DISC and IDLE states clear it.
+        /// Later caller-ID events update lastCallerID only. The DISC and IDLE states clear both.
         /// </summary>
         string connectedCallerID = string.Empty;
         /// <summary>
@@ -380,8 +380,8 @@ namespace ALVORIA.KDTeleWrapper
         }
 
         /// <summary>
-        /// The embedded resource stream is opened once and cached. Each read decodes a new Image
-        /// from that same stream.
+        /// The embedded resource stream is opened once and cached. Each read rewinds it and decodes
+        /// a new Image from it.
         /// </summary>
         public System.Drawing.Image Image
         {
@@ -394,6 +394,7 @@ namespace ALVORIA.KDTeleWrapper
                         GetManifestResourceStream("KDTeleWrapper.phonecall.png");
 
                 }
+                imageStream.Position = 0;
                 System.Drawing.Image img = System.Drawing.Image.FromStream(imageStream);
                 return img;
 
@@ -967,7 +968,7 @@ namespace ALVORIA.KDTeleWrapper
                 if (result != 0)
                 {
                     ActivateLine(registeredLineID);
-                    result = kdPhone.DialNumber(inNumber, 0);
+                    result = kdPhone.DialNumber(predial, 0);
                 }
 
                 // Spins for two seconds, keeping the calling thread busy, so the call can progress
@@ -1392,6 +1393,7 @@ namespace ALVORIA.KDTeleWrapper
                             activeCallHandle = 0;
                             connectedCalledID = string.Empty;
                             connectedCallerID = string.Empty;
+                            lastCallerID = string.Empty;
                             break;
 
                         // Same handling as DISC: the hold flag is cleared, IDLE is raised under
@@ -1402,6 +1404,7 @@ namespace ALVORIA.KDTeleWrapper
                             activeCallHandle = 0;
                             connectedCalledID = string.Empty;
                             connectedCallerID = string.Empty;
+                            lastCallerID = string.Empty;
                             break;
 
                         // A new incoming call takes over the handle only when no call is on hold.

@@ -36,7 +36,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
 
         private bool forceDraw = false;
         private bool dropDownActive = false;
-        private bool debugMode = true;
+        private bool debugMode = false;
 
         private ILinePlugin defaultPlugin = null;
         private List<Panel> additionalPanels = new List<Panel>();
@@ -349,6 +349,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
             // Both lists are cleared before the try block, so if building fails midway the
             // drop-down and shortcuts hold only the plugins handled so far.
             cboDialer.Items.Clear();
+            foreach (Panel p in additionalPanels) p.Dispose();
             additionalPanels.Clear();
 
             try

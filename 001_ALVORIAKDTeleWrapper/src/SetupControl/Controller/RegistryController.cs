@@ -561,7 +561,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
 
         private string ReadRegistryKey(string keyName)
         {
-            RegistryKey key = Registry.CurrentUser.OpenSubKey(const_callInfoRegKey);
+            using RegistryKey key = Registry.CurrentUser.OpenSubKey(const_callInfoRegKey);
             if (key != null)
             {
                 if (key.GetValue(keyName) != null)
@@ -577,7 +577,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
 
         private string ReadRegistryKeyLM(string keyName)
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(const_callInfoRegKey);
+            using RegistryKey key = Registry.LocalMachine.OpenSubKey(const_callInfoRegKey);
             if (key != null)
             {
                 if (key.GetValue(keyName) != null)
@@ -593,7 +593,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
 
         internal void WriteRegistryKey(string keyName, string inValue)
         {
-            RegistryKey key = Registry.CurrentUser.CreateSubKey(const_callInfoRegKey);
+            using RegistryKey key = Registry.CurrentUser.CreateSubKey(const_callInfoRegKey);
             if (key != null)
             {
                 key.SetValue(keyName, inValue);
@@ -606,7 +606,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
 
         internal void WriteRegistryKey(string keyName, string inValue, string path)
         {
-            RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
+            using RegistryKey key = Registry.CurrentUser.CreateSubKey(path);
             if (key != null)
             {
                 key.SetValue(keyName, inValue);
@@ -619,7 +619,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
 
         internal void WriteRegistryKeyLM(string keyName, string inValue)
         {
-            RegistryKey key = Registry.LocalMachine.CreateSubKey(const_callInfoRegKey);
+            using RegistryKey key = Registry.LocalMachine.CreateSubKey(const_callInfoRegKey);
             if (key != null)
             {
                 key.SetValue(keyName, inValue);
@@ -632,7 +632,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
 
         internal void WriteRegistryKeyLM(string keyName, string inValue, string path)
         {
-            RegistryKey key = Registry.LocalMachine.CreateSubKey(path);
+            using RegistryKey key = Registry.LocalMachine.CreateSubKey(path);
             if (key != null)
             {
                 key.SetValue(keyName, inValue);
@@ -645,7 +645,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
 
         public string ReadRegistryKey(string keyName, string path)
         {
-            RegistryKey key = Registry.CurrentUser.OpenSubKey(path);
+            using RegistryKey key = Registry.CurrentUser.OpenSubKey(path);
             if (key != null)
             {
                 if (key.GetValue(keyName) != null)
@@ -660,7 +660,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl.Controller
         }
         public string ReadRegistryKeyLM(string keyName, string path)
         {
-            RegistryKey key = Registry.LocalMachine.OpenSubKey(path);
+            using RegistryKey key = Registry.LocalMachine.OpenSubKey(path);
             if (key != null)
             {
                 if (key.GetValue(keyName) != null)
