@@ -11,6 +11,7 @@ public class Tapi2WrapperJobsTests : IDisposable
 	readonly List<LineCallState> states = new List<LineCallState>();
 	readonly List<string> events = new List<string>();
 	TAPI2Call newCall;
+	TAPI2Line newCallLine;
 
 	public Tapi2WrapperJobsTests()
 	{
@@ -18,7 +19,7 @@ public class Tapi2WrapperJobsTests : IDisposable
 		tapi = new TAPI2Wrapper("");
 		tapi.CallStateEvent += (s, e) => { lock (states) states.Add(e.CallState); };
 		tapi.TapiEvent += name => { lock (events) events.Add(name); };
-		tapi.AppNewCall += (s, e) => { e.call.GetCallInfo(); newCall = e.call; };
+		tapi.AppNewCall += (s, e) => { e.call.GetCallInfo(); newCallLine = e.line; newCall = e.call; };
 	}
 
 	public void Dispose() { tapi.Dispose(); }
@@ -64,9 +65,10 @@ public class Tapi2WrapperJobsTests : IDisposable
 	[Fact]
 	public void AnIncomingCallIsAnsweredHungUpAndItsHandleFreed()
 	{
-		tapi.GetLineByFilter("Test Line A");
+		tapi.GetLineByFilter("Test Line B");
 		StandIn.Ring("0301234\tAlice");
 		Assert.True(StandIn.WaitFor(() => newCall != null && Saw(LineCallState.LINECALLSTATE_OFFERING)));
+		Assert.Same(tapi.Lines[1], newCallLine);
 		Assert.Equal("0301234", newCall.CallerID);
 		Assert.Equal("Alice", newCall.CallerIDName);
 		Assert.True(tapi.PickUp(newCall.CallHandle) > 0);
@@ -85,12 +87,14 @@ public class Tapi2WrapperJobsTests : IDisposable
 		tapi.DialNumber(line, "+49 (89) 777", out handle);
 		Assert.True(StandIn.WaitFor(() => Saw(LineCallState.LINECALLSTATE_CONNECTED)));
 		Assert.True(tapi.LineDial(line, handle, "12#") > 0);
-		tapi.LineTransferSetup(line, handle, "+49 (89) 888", out consult);
+		TAPI2Call consultCall = tapi.LineTransferSetup(line, handle, "+49 (89) 888", out consult);
+		Assert.Equal(consult, consultCall.CallHandle);
 		Assert.True(StandIn.WaitFor(() => Saw(LineCallState.LINECALLSTATE_ONHOLDPENDTRANSFER)));
 		tapi.LineDial(line, consult, "0888");
 		tapi.LineCompleteTransfer(handle, consult);
 		Assert.True(StandIn.WaitFor(() => Saw(LineCallState.LINECALLSTATE_IDLE)));
 		Assert.Equal("TAPI dial 0777\nTAPI digits 12#\nTAPI dial 0888\nTAPI transfer 0777 to 0888\n", StandIn.Log);
+		Assert.Null(tapi.LineTransferSetup(line, handle, "0999", out consult));
 	}
 
 	[Fact]
@@ -99,7 +103,7 @@ public class Tapi2WrapperJobsTests : IDisposable
 		TAPI2Line line = tapi.GetLineByFilter("Test Line A");
 		Assert.Equal(LineErrReturn.LINEERR_OK, tapi.ShutDown());
 		IntPtr handle;
-		Assert.Equal(IntPtr.Zero, tapi.DialNumber(line, "0777", out handle).CallHandle);
+		Assert.Null(tapi.DialNumber(line, "0777", out handle));
 		Assert.Equal("", StandIn.Log);
 	}
 }

@@ -465,7 +465,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				// memory. It tells TAPI how many bytes it may write past the fixed part.
 				callInfo.dwTotalSize = (UInt32)(bufferSize + size - 1);
 
-				allocatedMemory = Marshal.AllocHGlobal(currentSize);
+				allocatedMemory = Marshal.AllocHGlobal((int)callInfo.dwTotalSize);
 				Marshal.StructureToPtr(callInfo, allocatedMemory, true);
 				lineCallInfoErr = TAPI2Wrapper.lineGetCallInfo(callHandle, allocatedMemory);
 
@@ -529,7 +529,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 
 				callInfo.dwTotalSize = (UInt32)(bufferSize + size - 1);
 
-				allocatedMemory = Marshal.AllocHGlobal(currentSize);
+				allocatedMemory = Marshal.AllocHGlobal((int)callInfo.dwTotalSize);
 				Marshal.StructureToPtr(callInfo, allocatedMemory, true);
 				lineCallInfoErr = TAPI2Wrapper.lineGetCallInfo(callHandle, allocatedMemory);
 
@@ -554,6 +554,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				if (theTapiLine == null)
 				{
 					Debug.WriteLine("Connection to line lost");
+					return TAPI2Enums.LineErrReturn.LINEERR_INVALLINEHANDLE;
 				}
 				Decoder decoder = null;
 				TAPI2Enums.StringFormat format = theTapiLine.StringFormat;

@@ -537,7 +537,11 @@ namespace ALVORIA.TI.Tapi2Wrapper
         public LineErrReturn LineClose()
         {
             if (lineHandle != IntPtr.Zero)
-                return TAPI2Wrapper.lineClose(lineHandle);
+            {
+                LineErrReturn closed = TAPI2Wrapper.lineClose(lineHandle);
+                lineHandle = IntPtr.Zero;
+                return closed;
+            }
 
             return LineErrReturn.LINEERR_OK;
         }

@@ -368,23 +368,22 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			IntPtr cParamsPtr =  Marshal.AllocHGlobal(cNeedSize); 
 
 			
-			IntPtr retBuf = Marshal.AllocHGlobal((int)translateOutput.dwDisplayableStringSize);
+			IntPtr retBuf = cParamsPtr + (int)callParamsSize;
 
 			Marshal.StructureToPtr( cParams, cParamsPtr,false );
 
-			Marshal.Copy(totalBuffer,(int)translateOutput.dwDialableStringOffset,retBuf,(int)translateOutput.dwDialableStringSize);
-			Marshal.WriteIntPtr(cParamsPtr, (int)callParamsSize, retBuf  );
+			// The displayable address text itself goes where dwDisplayableAddressOffset points.
+			Marshal.Copy(totalBuffer,(int)translateOutput.dwDisplayableStringOffset,retBuf,(int)translateOutput.dwDisplayableStringSize);
 
 			
-			Marshal.FreeHGlobal(retBuf);
 			int LineTapiRtn = lineMakeCall(	inLine.LineHandle, 
 											out outCallHandle,
 											LocationAddr,
 											0,
 											cParamsPtr);
-			// A call object is built from whatever handle lineMakeCall wrote back. The integer
-			// result of lineMakeCall is not checked here.
-			TAPI2Call retCall = new TAPI2Call(this, outCallHandle);
+			// A negative result is an error, and no call is returned; a positive one is the
+			// request ID of the call being placed.
+			TAPI2Call retCall = LineTapiRtn < 0 ? null : new TAPI2Call(this, outCallHandle);
 			Marshal.FreeHGlobal(cParamsPtr);
 			return( retCall);
 			
@@ -471,18 +470,15 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			int cNeedSize = (int)(callParamsSize + translateOutput.dwDisplayableStringSize);
 			
 			IntPtr cParamsPtr =  Marshal.AllocHGlobal(cNeedSize); 
-			IntPtr retBuf = Marshal.AllocHGlobal((int)translateOutput.dwDisplayableStringSize);
+			IntPtr retBuf = cParamsPtr + (int)callParamsSize;
 			Marshal.StructureToPtr( cParams, cParamsPtr,false );
 
-			Marshal.Copy(totalBuffer,(int)translateOutput.dwDialableStringOffset,retBuf,(int)translateOutput.dwDialableStringSize);
-			Marshal.WriteIntPtr(cParamsPtr, (int)callParamsSize, retBuf  );
+			Marshal.Copy(totalBuffer,(int)translateOutput.dwDisplayableStringOffset,retBuf,(int)translateOutput.dwDisplayableStringSize);
 			
-			Marshal.FreeHGlobal(retBuf);
 			LineErrReturn retVal=lineSetupTransfer (hCall,out outCallHandle,cParamsPtr);
 			Marshal.FreeHGlobal(cParamsPtr);
-			// Always returns null. The consultation call handle reaches the caller only through
-			// outCallHandle.
-			return( null);
+			// The consultation call, or null when the setup failed.
+			return( (int)retVal < 0 ? null : new TAPI2Call(this, outCallHandle));
 		}
 
 		public LineErrReturn HangUp(IntPtr inCallHandle)
@@ -590,7 +586,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 					break;
 				case TAPI2Enums.TapiEvent.LINE_CALLINFO:
 					// This event indicates that some of the fields in the lineCallInfo structure have changed. Exactly which fields have changed is not specified.
-					OnCallStateInfoEvent(null);
+					OnCallStateInfoEvent(new TAPI2Call(this, (IntPtr)dwDevice));
 					break;
 				case TAPI2Enums.TapiEvent.LINE_CALLSTATE:
 					// This event is used by service providers to inform applications when the status of a call changes. 
@@ -670,7 +666,8 @@ namespace ALVORIA.TI.Tapi2Wrapper
 					IntPtr callHandle1=(IntPtr)dwParam2;
 					IntPtr lHandle=(IntPtr)dwDevice;
 					uint dwLine = dwParam1;
-					OnAppNewCall(new AppNewCallEventArgs(lines[dwLine],new TAPI2Call(this, callHandle1)));
+					// dwParam1 is the address ID; the line is the one whose handle came in dwDevice.
+					OnAppNewCall(new AppNewCallEventArgs(Array.Find(lines, l => l.LineHandle == lHandle),new TAPI2Call(this, callHandle1)));
 					break;
 				case TAPI2Enums.TapiEvent.LINE_PROXYREQUEST:
 					//This event indicates to the proxy service provider that the specified proxy request is being made. 
