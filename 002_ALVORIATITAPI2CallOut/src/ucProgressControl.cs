@@ -152,7 +152,8 @@ namespace ALVORIA.TI.TAPI2CallOut
       {
         pnlSteps.Controls.Remove(myItem);
         ProgressItem.Remove(myItem);
-        // Only removing the last item frees its index, so an automatic index never repeats one in use.
+        // Only removing the last item frees its index, so an automatic index never repeats one
+        // still in use.
         if (myItem.Index == lastIndex)
           lastIndex--;
         myItem.Dispose();
