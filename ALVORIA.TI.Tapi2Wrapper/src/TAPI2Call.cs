@@ -437,33 +437,33 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		public TAPI2Enums.LineErrReturn GetCallInfo()
 		{
 			TAPI2LineCallInfo callInfo = new TAPI2LineCallInfo();
-			int bufferSize = 1;
+			int extendByte = 1;
 			TAPI2Enums.LineErrReturn lineCallInfoErr = TAPI2Enums.LineErrReturn.LINEERR_STRUCTURETOOSMALL;
 			int size = Marshal.SizeOf(callInfo) + 2048;
 			int reallocSize = size;
 			int currentSize = size;
-			bool isCorrectSize = true;
+			bool bufferTooSmall = true;
 			IntPtr allocatedMemory;
 			byte[] buffer = null;
 
 			// lineGetCallInfo fills in dwNeededSize, so this loop retries with a larger block
 			// until the variable-length part fits. A call that returns LINEERR_STRUCTURETOOSMALL
 			// also goes round again, so any other error ends the loop.
-			while (isCorrectSize)
+			while (bufferTooSmall)
 			{
-				// On the first pass currentSize equals reallocSize, so bufferSize is 1 and
+				// On the first pass currentSize equals reallocSize, so extendByte is 1 and
 				// dwTotalSize is exactly size. For example, with a 300-byte structure the first
 				// request offers 300 + 2048 = 2348 bytes.
 				if ((currentSize - reallocSize) > 0)
 				{
-					bufferSize = (currentSize - size) + 512;
+					extendByte = (currentSize - size) + 512;
 				}
 				else
-					bufferSize = 1;
+					extendByte = 1;
 
 				// dwTotalSize must be set before StructureToPtr copies the struct into unmanaged
 				// memory. It tells TAPI how many bytes it may write past the fixed part.
-				callInfo.dwTotalSize = (UInt32)(bufferSize + size - 1);
+				callInfo.dwTotalSize = (UInt32)(extendByte + size - 1);
 
 				allocatedMemory = Marshal.AllocHGlobal((int)callInfo.dwTotalSize);
 				Marshal.StructureToPtr(callInfo, allocatedMemory, true);
@@ -475,9 +475,9 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				// is larger than the first.
 				reallocSize = (int)callInfo.dwTotalSize;
 				currentSize = (int)callInfo.dwNeededSize;
-				isCorrectSize = ( (lineCallInfoErr == 0) && (currentSize > reallocSize) ) || (lineCallInfoErr == TAPI2Enums.LineErrReturn.LINEERR_STRUCTURETOOSMALL);
+				bufferTooSmall = ( (lineCallInfoErr == TAPI2Enums.LineErrReturn.LINEERR_OK) && (currentSize > reallocSize) ) || (lineCallInfoErr == TAPI2Enums.LineErrReturn.LINEERR_STRUCTURETOOSMALL);
 
-				if (!isCorrectSize)
+				if (!bufferTooSmall)
 				{
 					// The copy is taken from the start of the block, fixed header included. The
 					// dw...Offset fields count from the start of the structure, so they can index
@@ -509,25 +509,25 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		public TAPI2Enums.LineErrReturn GetCallInfo(IntPtr callHandle)
 		{
 			TAPI2LineCallInfo callInfo = new TAPI2LineCallInfo();
-			int bufferSize = 1;
+			int extendByte = 1;
 			TAPI2Enums.LineErrReturn lineCallInfoErr = TAPI2Enums.LineErrReturn.LINEERR_STRUCTURETOOSMALL;
 			int size = Marshal.SizeOf(callInfo) + 2048;
 			int reallocSize = size;
 			int currentSize = size;
-			bool isCorrectSize = true;
+			bool bufferTooSmall = true;
 			IntPtr allocatedMemory;
 			byte[] buffer = null;
 
-			while (isCorrectSize)
+			while (bufferTooSmall)
 			{
 				if ((currentSize - reallocSize) > 0)
 				{
-					bufferSize = (currentSize - size) + 512;
+					extendByte = (currentSize - size) + 512;
 				}
 				else
-					bufferSize = 1;
+					extendByte = 1;
 
-				callInfo.dwTotalSize = (UInt32)(bufferSize + size - 1);
+				callInfo.dwTotalSize = (UInt32)(extendByte + size - 1);
 
 				allocatedMemory = Marshal.AllocHGlobal((int)callInfo.dwTotalSize);
 				Marshal.StructureToPtr(callInfo, allocatedMemory, true);
@@ -536,9 +536,9 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				Marshal.PtrToStructure(allocatedMemory, callInfo);
 				reallocSize = (int)callInfo.dwTotalSize;
 				currentSize = (int)callInfo.dwNeededSize;
-				isCorrectSize = ( (lineCallInfoErr == 0) && (currentSize > reallocSize) ) || (lineCallInfoErr == TAPI2Enums.LineErrReturn.LINEERR_STRUCTURETOOSMALL);
+				bufferTooSmall = ( (lineCallInfoErr == TAPI2Enums.LineErrReturn.LINEERR_OK) && (currentSize > reallocSize) ) || (lineCallInfoErr == TAPI2Enums.LineErrReturn.LINEERR_STRUCTURETOOSMALL);
 
-				if (!isCorrectSize)
+				if (!bufferTooSmall)
 				{
 					buffer = new byte[reallocSize];
 					Marshal.Copy(allocatedMemory, buffer, 0, reallocSize);
@@ -561,7 +561,6 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				// Every string below is decoded with the owning line's string format. If the
 				// format is read from a different line, names and numbers come out garbled.
 				decoder = TAPI2Wrapper.GetDecoder(format);
-				string tempString = CAPIUtilities.StringFromByteArray(buffer, 0, buffer.Length, decoder);
 				LineDeviceID = callInfo.dwLineDeviceID;
 				AddressID = callInfo.dwAddressID;
 				CallID = callInfo.dwCallID;
@@ -586,7 +585,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				// CAPIUtilities.StringFromByteArray.
 				CallerID = CAPIUtilities.StringFromByteArray(buffer, (int)callInfo.dwCallerIDOffset, (int)callInfo.dwCallerIDSize, decoder);
 				CallerIDName = CAPIUtilities.StringFromByteArray(buffer, (int)callInfo.dwCallerIDNameOffset, (int)callInfo.dwCallerIDNameSize, decoder);
-				CalledIDFlags = (TAPI2Enums.LineCallPartyID)callInfo.dwCalledIDFlags; ;
+				CalledIDFlags = (TAPI2Enums.LineCallPartyID)callInfo.dwCalledIDFlags;
 				CalledID = CAPIUtilities.StringFromByteArray(buffer, (int)callInfo.dwCalledIDOffset, (int)callInfo.dwCalledIDSize, decoder);
 				CalledIDName = CAPIUtilities.StringFromByteArray(buffer, (int)callInfo.dwCalledIDNameOffset, (int)callInfo.dwCalledIDNameSize, decoder);
 				ConnectedIDFlags = (TAPI2Enums.LineCallPartyID)callInfo.dwConnectedIDFlags;
@@ -623,7 +622,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			TAPI2Line[] lines = tapi2Wrapper.Lines;
 			for (int i = 0; i < lines.Length; i++)
 			{
-				TAPI2Line theTapiLine = (TAPI2Line)lines[i];
+				TAPI2Line theTapiLine = lines[i];
 
 				// lines will not have any handle if not open
 				if (theTapiLine.LineHandle == this.lineHandle)
@@ -691,7 +690,6 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				Decoder decoder = null;
 				TAPI2Enums.StringFormat format = theTapiLine.StringFormat;
 				decoder = TAPI2Wrapper.GetDecoder(format);
-				string tempString = CAPIUtilities.StringFromByteArray(buffer, 0, buffer.Length, decoder);
 				LineDeviceID = callInfo.dwLineDeviceID;
 				AddressID = callInfo.dwAddressID;
 				CallID = callInfo.dwCallID;

@@ -354,7 +354,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
         {
             TAPI2LineDeviceCapabilities lpLineDevCaps = new TAPI2LineDeviceCapabilities();
 
-            int i = 1;
+            int extendByte = 1;
 
             int lpLineDevCapsSize = Marshal.SizeOf(lpLineDevCaps);
 
@@ -374,11 +374,11 @@ namespace ALVORIA.TI.Tapi2Wrapper
             while (continueOp)
             {
                 if (dwNeededSize - origSize > 0)
-                    i = (dwNeededSize - lpLineDevCapsSize) + 1;
+                    extendByte = (dwNeededSize - lpLineDevCapsSize) + 1;
                 else
-                    i = 1;
+                    extendByte = 1;
 
-                lpLineDevCaps.dwTotalSize = (uint)i + ((uint)lpLineDevCapsSize - 1);
+                lpLineDevCaps.dwTotalSize = (uint)extendByte + ((uint)lpLineDevCapsSize - 1);
 
                 ptrlpLineDevCaps = Marshal.AllocHGlobal(dwNeededSize);
 
@@ -391,7 +391,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
                 origSize = (int)lpLineDevCaps.dwTotalSize;
                 dwNeededSize = (int)lpLineDevCaps.dwNeededSize;
 
-                continueOp = ((uint)lineret == 0) && (dwNeededSize > origSize) || lineret == LineErrReturn.LINEERR_STRUCTURETOOSMALL;
+                continueOp = (lineret == LineErrReturn.LINEERR_OK) && (dwNeededSize > origSize) || lineret == LineErrReturn.LINEERR_STRUCTURETOOSMALL;
 
                 // Copying the unmanaged buffer
                 if (!continueOp)
@@ -420,7 +420,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
         {
             TAPI2LineDeviceCapabilities lpLineDevCaps = new TAPI2LineDeviceCapabilities();
 
-            int i = 1;
+            int extendByte = 1;
 
             int lpLineDevCapsSize = Marshal.SizeOf(lpLineDevCaps);
 
@@ -440,11 +440,11 @@ namespace ALVORIA.TI.Tapi2Wrapper
             while (continueOp)
             {
                 if (dwNeededSize - origSize > 0)
-                    i = (dwNeededSize - lpLineDevCapsSize) + 1;
+                    extendByte = (dwNeededSize - lpLineDevCapsSize) + 1;
                 else
-                    i = 1;
+                    extendByte = 1;
 
-                lpLineDevCaps.dwTotalSize = (uint)i + ((uint)lpLineDevCapsSize - 1);
+                lpLineDevCaps.dwTotalSize = (uint)extendByte + ((uint)lpLineDevCapsSize - 1);
 
                 ptrlpLineDevCaps = Marshal.AllocHGlobal(dwNeededSize);
 
@@ -457,7 +457,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
                 origSize = (int)lpLineDevCaps.dwTotalSize;
                 dwNeededSize = (int)lpLineDevCaps.dwNeededSize;
 
-                continueOp = ((uint)lineret == 0) && (dwNeededSize > origSize) || lineret == LineErrReturn.LINEERR_STRUCTURETOOSMALL;
+                continueOp = (lineret == LineErrReturn.LINEERR_OK) && (dwNeededSize > origSize) || lineret == LineErrReturn.LINEERR_STRUCTURETOOSMALL;
 
                 // Copying the unmanaged buffer
                 if (!continueOp)
@@ -565,19 +565,19 @@ namespace ALVORIA.TI.Tapi2Wrapper
         {
             try
             {
-                Decoder strFormat = null;
+                Decoder decoder = null;
 
                 stringFormat = (StringFormat)inLineDevCaps.dwStringFormat;
 
-                strFormat = TAPI2Wrapper.GetDecoder(StringFormat);
+                decoder = TAPI2Wrapper.GetDecoder(StringFormat);
 
-                providerInfo = CAPIUtilities.StringFromByteArray(buffer, (int)inLineDevCaps.dwProviderInfoOffset, (int)inLineDevCaps.dwProviderInfoSize, strFormat);
+                providerInfo = CAPIUtilities.StringFromByteArray(buffer, (int)inLineDevCaps.dwProviderInfoOffset, (int)inLineDevCaps.dwProviderInfoSize, decoder);
 
-                switchInfo = CAPIUtilities.StringFromByteArray(buffer, (int)inLineDevCaps.dwSwitchInfoOffset, (int)inLineDevCaps.dwSwitchInfoSize, strFormat);
+                switchInfo = CAPIUtilities.StringFromByteArray(buffer, (int)inLineDevCaps.dwSwitchInfoOffset, (int)inLineDevCaps.dwSwitchInfoSize, decoder);
 
-                permanentLineID = (uint)inLineDevCaps.dwPermanentLineID;
+                permanentLineID = inLineDevCaps.dwPermanentLineID;
 
-                lineName = CAPIUtilities.StringFromByteArray(buffer, (int)inLineDevCaps.dwLineNameOffset, (int)inLineDevCaps.dwLineNameSize, strFormat);
+                lineName = CAPIUtilities.StringFromByteArray(buffer, (int)inLineDevCaps.dwLineNameOffset, (int)inLineDevCaps.dwLineNameSize, decoder);
 
                 addressModes = (LineAddressMode)inLineDevCaps.dwAddressModes;
                 numOfAddresses = inLineDevCaps.dwNumAddresses;

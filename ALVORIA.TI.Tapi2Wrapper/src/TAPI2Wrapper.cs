@@ -26,11 +26,6 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		private TAPI2Wrapper.LineCallBack tapiCallBackEvent;
 		private TAPI2Line[] lines;
 		
-		struct zeroVal
-		{
-			public uint ctryCode;
-		};
-		
 		#region External dll functions
 		[DllImport("Tapi32.dll", CallingConvention=CallingConvention.StdCall, CharSet=CharSet.Auto, SetLastError=true)]
 		internal static extern LineErrReturn lineCompleteTransfer(IntPtr hCall,IntPtr hConsultCall,out IntPtr lphConfCall,uint dwTransferMode);
@@ -205,7 +200,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				// On failure, lines is left null, so Lines returns null and GetLineByFilter cannot
 				// be used. CloseLines copes with the null.
 				if (retVal != LineErrReturn.LINEERR_OK)
-					RaiseError (((LineErrReturn)retVal).ToString());
+					RaiseError (retVal.ToString());
 				else	
 					retVal = InitializeLines();
 			}
@@ -259,29 +254,29 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		[SecurityPermissionAttribute(SecurityAction.Demand)]
 		public LineErrReturn GetTranslateAddress(TAPI2Line inLine,string inDialNumber, ref LineTranslateOutput translateOutput, ref byte[] totalBuffer)
 		{
-			int colSize = 1;
+			int extendByte = 1;
 			int outBufferSize=Marshal.SizeOf(translateOutput)+2048;
 			int initBufSize=outBufferSize;
 			int needed = outBufferSize;
-			bool partitalBuffer = true;
+			bool partialBuffer = true;
 
 			LineErrReturn inRetVal= LineErrReturn.LINEERR_STRUCTURETOOSMALL;
 
 			// This loop grows the buffer until TAPI reports that everything fit. The first pass
-			// gives colSize 1, so dwTotalSize equals outBufferSize. Later passes size the buffer
+			// gives extendByte 1, so dwTotalSize equals outBufferSize. Later passes size the buffer
 			// to needed + 511. Example: if the struct is 24 bytes, the first buffer is 2072 bytes.
-			// If TAPI then reports needed = 3000, colSize is 3000 - 2072 + 512 = 1440 and the next
+			// If TAPI then reports needed = 3000, extendByte is 3000 - 2072 + 512 = 1440 and the next
 			// buffer is 1440 + 2071 = 3511 bytes.
-			while (partitalBuffer)
+			while (partialBuffer)
 			{
 				if ((needed - initBufSize ) > 0)
-					colSize = needed - outBufferSize +512;
+					extendByte = needed - outBufferSize +512;
 				else
-					colSize = 1;
+					extendByte = 1;
 				
 				// dwTotalSize is written into the struct before it is copied out, because TAPI
 				// reads it to learn how large the caller's buffer is.
-				translateOutput.dwTotalSize = (uint) (colSize + (outBufferSize -1));
+				translateOutput.dwTotalSize = (uint) (extendByte + (outBufferSize -1));
 														
 				IntPtr tBufferOut = Marshal.AllocHGlobal((int)translateOutput.dwTotalSize);
 				Marshal.StructureToPtr (translateOutput, tBufferOut, true);
@@ -303,9 +298,9 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				// The loop repeats when the call succeeded but TAPI needed more room than was
 				// given, or when it returned STRUCTURETOOSMALL. Any other error ends the loop, and
 				// totalBuffer still receives the buffer from that last pass.
-				partitalBuffer = ((((uint)inRetVal)==0)&&(needed>initBufSize))||(inRetVal==LineErrReturn.LINEERR_STRUCTURETOOSMALL);
+				partialBuffer = ((inRetVal==LineErrReturn.LINEERR_OK)&&(needed>initBufSize))||(inRetVal==LineErrReturn.LINEERR_STRUCTURETOOSMALL);
 				
-				if (!partitalBuffer)
+				if (!partialBuffer)
 				{
 					// totalBuffer is copied before the native buffer is freed. The offsets in
 					// translateOutput index into this array.
@@ -327,8 +322,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			LineTranslateOutput translateOutput = new LineTranslateOutput();
 			TAPI2LineCallParams cParams=new TAPI2LineCallParams();
 			uint callParamsSize;
-			string LocationInfo, LocationAddr;
-			int translateSize;
+			string LocationAddr;
 			byte[] totalBuffer=null;
 
 			outCallHandle = IntPtr.Zero;
@@ -343,10 +337,8 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			tDecoder = GetDecoder(tStringFormat);
 
 			
-			translateSize = Marshal.SizeOf(translateOutput);
-			// The strings are decoded with the line's own string format. With the binary format
-			// GetDecoder returns null.
-			LocationInfo = CAPIUtilities.StringFromByteArray( totalBuffer, (int)translateOutput.dwDisplayableStringOffset, (int)translateOutput.dwDisplayableStringSize,tDecoder );
+			// The dialable string is decoded with the line's own string format. With the binary
+			// format GetDecoder returns null.
 			LocationAddr = CAPIUtilities.StringFromByteArray(totalBuffer, (int)translateOutput.dwDialableStringOffset, (int)translateOutput.dwDialableStringSize, tDecoder);
 			
 			callParamsSize = (uint) Marshal.SizeOf(cParams);
@@ -361,7 +353,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			// Always uses the first address of the line. The line must report at least one
 			// address, or this indexing throws.
 			cParams.dwAddressID = inLine.TapiAddresses[0].AddressID;
-			cParams.dwDisplayableAddressSize = (uint)(translateOutput.dwDisplayableStringSize);
+			cParams.dwDisplayableAddressSize = translateOutput.dwDisplayableStringSize;
 			cParams.dwDisplayableAddressOffset = callParamsSize;
 			int cNeedSize = (int)(callParamsSize + translateOutput.dwDisplayableStringSize);
 			
@@ -376,14 +368,14 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			Marshal.Copy(totalBuffer,(int)translateOutput.dwDisplayableStringOffset,retBuf,(int)translateOutput.dwDisplayableStringSize);
 
 			
-			int LineTapiRtn = lineMakeCall(	inLine.LineHandle, 
+			int requestID = lineMakeCall(	inLine.LineHandle, 
 											out outCallHandle,
 											LocationAddr,
 											0,
 											cParamsPtr);
 			// A negative result is an error, and no call is returned; a positive one is the
 			// request ID of the call being placed.
-			TAPI2Call retCall = LineTapiRtn < 0 ? null : new TAPI2Call(this, outCallHandle);
+			TAPI2Call retCall = requestID < 0 ? null : new TAPI2Call(this, outCallHandle);
 			Marshal.FreeHGlobal(cParamsPtr);
 			return( retCall);
 			
@@ -394,34 +386,15 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		{
 			LineErrReturn lineTapiRtn = LineErrReturn.LINEERR_OK;
 			LineTranslateOutput translateOutput = new LineTranslateOutput();
-			string locInfo,locAddr;
-			int translateSize;
 			byte[] totalBuffer=null;
-			Decoder tDecoder = null;
-			StringFormat tStringFormat = inLine.StringFormat;
 		 	
 			lineTapiRtn = GetTranslateAddress(inLine,inDialNumber,ref translateOutput,ref totalBuffer);
 			if (lineTapiRtn != LineErrReturn.LINEERR_OK)
 				return (LineErrReturn.LINEERR_INVALADDRESS);
-			tDecoder = GetDecoder(tStringFormat);			
-			translateSize = Marshal.SizeOf(translateOutput);
-			locInfo = CAPIUtilities.StringFromByteArray( totalBuffer, (int)translateOutput.dwDisplayableStringOffset, (int)translateOutput.dwDisplayableStringSize,tDecoder );
-			locAddr = CAPIUtilities.StringFromByteArray(totalBuffer, (int)translateOutput.dwDialableStringOffset, (int)translateOutput.dwDialableStringSize, tDecoder);
 
-			zeroVal lParams;
-			
-			lParams.ctryCode = 0;
-            
-			uint callParamsSize = (uint) Marshal.SizeOf(lParams);
-			int cNeedSize = (int)(callParamsSize );
-			
-			IntPtr cParamsPtr =  Marshal.AllocHGlobal(cNeedSize); 
-			Marshal.StructureToPtr (lParams, cParamsPtr, false);
-
-			// The number is dialed as the caller passed it. The translated strings above are not
-			// what gets sent, and the country code argument is zero.
+			// The translation only checks the number: it is dialed as the caller passed it, and the
+			// country code argument is zero.
 			LineErrReturn retVal = lineDial(hCall, inDialNumber, IntPtr.Zero);
-			Marshal.FreeHGlobal(cParamsPtr);
 			return( retVal);
 		}
 		public LineErrReturn LineCompleteTransfer(IntPtr hCall,IntPtr hTargetCall)
@@ -438,24 +411,13 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			LineTranslateOutput translateOutput = new LineTranslateOutput();
 			TAPI2LineCallParams cParams=new TAPI2LineCallParams();
 			uint callParamsSize;
-			string LocationInfo, LocationAddr;
-			int translateSize;
 			byte[] totalBuffer=null;
 			outCallHandle = IntPtr.Zero;
-			Decoder tDecoder = null;
-			StringFormat tStringFormat = inLine.StringFormat;
             
 			lineTapiRtn = GetTranslateAddress(inLine,inDialNumber,ref translateOutput,ref totalBuffer);
 			if (lineTapiRtn != LineErrReturn.LINEERR_OK)
 				return (null);
 
-			tDecoder = GetDecoder(tStringFormat);
-
-
-			translateSize = Marshal.SizeOf(translateOutput);
-			LocationInfo = CAPIUtilities.StringFromByteArray( totalBuffer, (int)translateOutput.dwDisplayableStringOffset, (int)translateOutput.dwDisplayableStringSize,tDecoder );
-			LocationAddr = CAPIUtilities.StringFromByteArray(totalBuffer, (int)translateOutput.dwDialableStringOffset, (int)translateOutput.dwDialableStringSize, tDecoder);
-			
 			callParamsSize = (uint) Marshal.SizeOf(cParams);
 			// The same parameter layout as in DialNumber: the displayable address sits right after
 			// the fixed struct.
@@ -465,7 +427,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			cParams.dwCallParamFlags =(uint)(LineCallParamFlags.LINECALLPARAMFLAGS_NOHOLDCONFERENCE);
 			cParams.dwAddressMode = (uint)(LineAddressMode.LINEADDRESSMODE_ADDRESSID);
 			cParams.dwAddressID = inLine.TapiAddresses[0].AddressID;
-			cParams.dwDisplayableAddressSize = (uint)(translateOutput.dwDisplayableStringSize);
+			cParams.dwDisplayableAddressSize = translateOutput.dwDisplayableStringSize;
 			cParams.dwDisplayableAddressOffset = callParamsSize;
 			int cNeedSize = (int)(callParamsSize + translateOutput.dwDisplayableStringSize);
 			
@@ -485,14 +447,14 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		{
 			// Hangs up with no user-to-user information, so the empty string is paired with a size
 			// of zero.
-			return (LineErrReturn)lineDrop(inCallHandle,"",0);
+			return lineDrop(inCallHandle,"",0);
 		}
 
 		public LineErrReturn PickUp(IntPtr inCallHandle)
 		{
 			// Answers with no user-to-user information, so the empty array is paired with a size
 			// of zero.
-			return (LineErrReturn)lineAnswer(inCallHandle,new byte[0],0);
+			return lineAnswer(inCallHandle,new byte[0],0);
 		}
 		#endregion
 
@@ -517,8 +479,8 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				errorHandler(ex);
 				try
 				{
-					temp = (Exception)ex.InnerException;
-					while (temp != null) temp=(Exception)temp.InnerException;
+					temp = ex.InnerException;
+					while (temp != null) temp=temp.InnerException;
 				}
 				catch{}
 			}
@@ -533,7 +495,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		public virtual  void OnCallStateEvent(CallStateEventArgs e)
 		{
 			if (this.callStateHandler != null)
-				this.callStateHandler((object) this, (CallStateEventArgs)e);
+				this.callStateHandler(this, e);
 		}
 		
 		public virtual void OnTapiEvent(string eventName)
@@ -551,7 +513,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 		public virtual void OnAppNewCall(AppNewCallEventArgs e)
 		{
 			if (this.appNewCallHandler != null)
-				this.appNewCallHandler((object) this, (AppNewCallEventArgs)e);
+				this.appNewCallHandler(this, e);
 		}
 		#endregion
 
@@ -592,13 +554,13 @@ namespace ALVORIA.TI.Tapi2Wrapper
 					// This event is used by service providers to inform applications when the status of a call changes. 
 					LineCallState lineCallState = (LineCallState)dwParam1;
 					IntPtr callHandle=(IntPtr)dwDevice;
-					OnCallStateEvent(new CallStateEventArgs((IntPtr) dwDevice, new TAPI2Call(this,(IntPtr)dwDevice),(LineCallState)dwParam1,dwParam2));
+					OnCallStateEvent(new CallStateEventArgs(callHandle, new TAPI2Call(this,callHandle),lineCallState,dwParam2));
 					// The handle is deallocated only after subscribers have seen the idle state,
 					// so handlers may still use it during the event. Afterwards the handle is
 					// invalid, and the wrapper objects handed out must not be used with it.
 					if (lineCallState==LineCallState.LINECALLSTATE_IDLE)
 					{
-						LineErrReturn lErr= DeallocateCall(callHandle); 
+						DeallocateCall(callHandle);
 					}
 					break;
 				case TAPI2Enums.TapiEvent.LINE_CLOSE:
@@ -663,11 +625,10 @@ namespace ALVORIA.TI.Tapi2Wrapper
 					break;
 				case TAPI2Enums.TapiEvent.LINE_APPNEWCALL:
 					// This event indicates that a new call appearance handle has been created on an existing call. 
-					IntPtr callHandle1=(IntPtr)dwParam2;
-					IntPtr lHandle=(IntPtr)dwDevice;
-					uint dwLine = dwParam1;
+					IntPtr newCallHandle=(IntPtr)dwParam2;
+					IntPtr lineHandle=(IntPtr)dwDevice;
 					// dwParam1 is the address ID; the line is the one whose handle came in dwDevice.
-					OnAppNewCall(new AppNewCallEventArgs(Array.Find(lines, l => l.LineHandle == lHandle),new TAPI2Call(this, callHandle1)));
+					OnAppNewCall(new AppNewCallEventArgs(Array.Find(lines, l => l.LineHandle == lineHandle),new TAPI2Call(this, newCallHandle)));
 					break;
 				case TAPI2Enums.TapiEvent.LINE_PROXYREQUEST:
 					//This event indicates to the proxy service provider that the specified proxy request is being made. 
@@ -711,7 +672,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 				{	
 					inLine.TapiNegotiatedVer  = apiVersion;
 					inLine.LineExtensionID    = lineExtensionID;
-					uint extVersionNumber = (uint)0;
+					uint extVersionNumber = 0;
 					LineErrReturn negoExtVer=lineNegotiateExtVersion(
 						this.tapiHandle, 
 						(uint)i, 
@@ -724,7 +685,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 					// extension version 0.
 					inLine.ExtVersion = extVersionNumber;
 					if (negoExtVer!=LineErrReturn.LINEERR_OK)
-						inLine.ExtVersion = (uint)0;
+						inLine.ExtVersion = 0;
                     
 					retVal=inLine.GetDeviceCaps();
 					if (retVal!=LineErrReturn.LINEERR_OK)
@@ -760,7 +721,7 @@ namespace ALVORIA.TI.Tapi2Wrapper
 			LineCallPrivilege lCallPriv = LineCallPrivilege.LINECALLPRIVILEGE_MONITOR | LineCallPrivilege.LINECALLPRIVILEGE_OWNER;
 			for(int i=0; i < lines.Length; i++)
 			{
-				tLine =(TAPI2Line)(lines[i]);
+				tLine = lines[i];
 				// Capabilities are read again here, so the name and flags reflect the current
 				// device state rather than the state at construction.
 				tLine.GetDeviceCaps();

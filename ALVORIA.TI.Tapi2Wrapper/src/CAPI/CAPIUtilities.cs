@@ -71,10 +71,10 @@ namespace ALVORIA.TI.Tapi2Wrapper.CAPI
 				Marshal.Copy(arr, start, tmpMem, len);
 
 				// Puke the mem location into the new byte array.
-				byte[] retByteArry  = new byte[ len ];
-				Marshal.Copy(tmpMem , retByteArry , 0 , len);
+				byte[] retByteArray  = new byte[ len ];
+				Marshal.Copy(tmpMem , retByteArray , 0 , len);
 				Marshal.FreeHGlobal(tmpMem);
-				return retByteArry;
+				return retByteArray;
 
 			}
 
