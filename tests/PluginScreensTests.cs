@@ -106,7 +106,7 @@ public class PluginScreensTests
 	public void TheSimulatorFeedsCallsIntoThePlugin()
 	{
 		plugin.ShowSimulator();
-		Form1 simulator = plugin.SimulationForm;
+		SimulatorForm simulator = plugin.SimulationForm;
 		simulator.Controls.OfType<TextBox>().First().Text = "0301234";
 		simulator.Controls.OfType<Button>().First().PerformClick();
 		Assert.Contains(plugin.ExternalCallHandle + " LINECALLSTATE_OFFERING", seen);
@@ -132,7 +132,7 @@ public class PluginScreensTests
 		button.OnClick += p => clicked.Add(p);
 		button.AddPlugin(plugin);
 		button.DefaultPlugin = plugin;
-		Click(Find<Label>(button, "label1"));
+		Click(Find<Label>(button, "lblCaption"));
 		Click(Find<Panel>(button, "pnlIcon"));
 		Assert.Equal(new ILinePlugin[] { plugin, plugin }, clicked);
 		Assert.Equal(87, button.Width);

@@ -179,8 +179,8 @@ namespace ALVORIA.KDTeleWrapper
         /// </summary>
         private int maximumCallHandleValue = 65535;
 
-        Form1 simulationForm;
-        public Form1 SimulationForm
+        SimulatorForm simulationForm;
+        public SimulatorForm SimulationForm
         {
             get { return simulationForm; }
             set { simulationForm = value; }
@@ -756,7 +756,7 @@ namespace ALVORIA.KDTeleWrapper
                 string line = string.Empty;
                 // The GetLineName result code is not checked. Only whether the returned name is
                 // null decides if an index is examined.
-                int result = kdPhone.GetLineName(index, ref line);
+                kdPhone.GetLineName(index, ref line);
 
                 RaiseOnLog("Identifying device loop " + DateTime.Now.ToLongTimeString());
                 while (index < maxDeviceRange)  // just to limit the number of lines to capture to something sensible)
@@ -790,7 +790,7 @@ namespace ALVORIA.KDTeleWrapper
                     }
 
                     index++;
-                    result = kdPhone.GetLineName(index, ref line);
+                    kdPhone.GetLineName(index, ref line);
                     
                 }
                 RaiseOnLog("Identifying device loop end" + DateTime.Now.ToLongTimeString());
@@ -843,7 +843,6 @@ namespace ALVORIA.KDTeleWrapper
 
             if (result != 0)
             {
-                string errorMsg = ((KDTele.ErrorCodes)result).ToString();
                 RaiseOnError("Redirect failed with " + result.ToString());
                 RaiseOnUserNotify("RedirectFailed", "(" + kdPhone.GetErrorMsg(result) + ")", true);
 
@@ -901,19 +900,19 @@ namespace ALVORIA.KDTeleWrapper
             try
             {
                 RaiseOnLog("Calling " + inNumber + " on default device " + registeredLineID.ToString());
-                string devider = string.Empty;
+                string separator = string.Empty;
                 if (!callController.IsNull())
-                    devider = callController.ExtensionSeperator();
+                    separator = callController.ExtensionSeperator();
 
                 // With a separator of "#", "030123#45" dials "030123" and stores "45" as the
                 // host's ExtensionSequence. A separator at position 0 is not treated as a split,
                 // because the check requires an index above 0.
                 string extensionsBackup = string.Empty;
                 // Store the digits after the separator as extension sequence
-                if (!string.IsNullOrEmpty(devider) && inNumber.IndexOf(devider) > 0) {
-                    extensionsBackup = inNumber.Substring(inNumber.IndexOf(devider)+devider.Length);
+                if (!string.IsNullOrEmpty(separator) && inNumber.IndexOf(separator) > 0) {
+                    extensionsBackup = inNumber.Substring(inNumber.IndexOf(separator)+separator.Length);
                     callController.ExtensionSequence = extensionsBackup;
-                    inNumber = inNumber.Substring(0, inNumber.IndexOf(devider));
+                    inNumber = inNumber.Substring(0, inNumber.IndexOf(separator));
                 }
                     // The first attempt uses whatever line is already open. registeredLineID is
                     // re-activated only if the control refuses the dial.
@@ -963,7 +962,7 @@ namespace ALVORIA.KDTeleWrapper
 
                 // The remainder is taken by length, so inNumber must start with predial. A predial
                 // longer than inNumber throws, and the catch below reports it as a failed call.
-                string postDialNumebrs = inNumber.Substring(predial.Length);
+                string postDialNumbers = inNumber.Substring(predial.Length);
                 int result = kdPhone.DialNumber(predial, 0);
                 if (result != 0)
                 {
@@ -979,7 +978,7 @@ namespace ALVORIA.KDTeleWrapper
 
                 // The tone result is added to the dial result, so any non-zero part makes the sum
                 // non-zero and the call is reported as failed.
-                result = result + kdPhone.GenerateDTMFDigits(postDialNumebrs);
+                result = result + kdPhone.GenerateDTMFDigits(postDialNumbers);
 
                 if (result != 0)
                 {
@@ -1004,7 +1003,7 @@ namespace ALVORIA.KDTeleWrapper
         public bool LineBusy()
         {
             // Reports the control's connected flag, not the locally tracked call handle.
-            return kdPhone.IsConnected; ;
+            return kdPhone.IsConnected;
         }
         /// <summary>
         /// if there is a problem reset active handle
@@ -1486,7 +1485,7 @@ namespace ALVORIA.KDTeleWrapper
         /// </summary>
         public void ShowSimulator()
         {
-            Form1 simform = new Form1(this);
+            SimulatorForm simform = new SimulatorForm(this);
             SimulationForm = simform;
             simform.Show();
         }
@@ -1636,7 +1635,7 @@ namespace ALVORIA.KDTeleWrapper
                 string line = null;
                 // line starts as null each round, so an index the control does not fill adds
                 // nothing to the list.
-                int Result = kdPhone.GetLineName(ncount, ref line);
+                kdPhone.GetLineName(ncount, ref line);
 
                 if (line != null && line != string.Empty)
                     plinelist = plinelist + line + ";";

@@ -31,7 +31,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
             this.cboDialer = new System.Windows.Forms.ComboBox();
             this.pnlButtonBackground = new System.Windows.Forms.Panel();
             this.pnlDisplayIcon = new System.Windows.Forms.Panel();
-            this.label1 = new System.Windows.Forms.Label();
+            this.lblCaption = new System.Windows.Forms.Label();
             this.pnlIcon = new System.Windows.Forms.Panel();
             this.pnlRegisteredPlugins = new System.Windows.Forms.Panel();
             this.pnlButtonBackground.SuspendLayout();
@@ -70,7 +70,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
             // 
             // pnlDisplayIcon
             // 
-            this.pnlDisplayIcon.Controls.Add(this.label1);
+            this.pnlDisplayIcon.Controls.Add(this.lblCaption);
             this.pnlDisplayIcon.Controls.Add(this.pnlIcon);
             this.pnlDisplayIcon.Dock = System.Windows.Forms.DockStyle.Fill;
             this.pnlDisplayIcon.Location = new System.Drawing.Point(0, 0);
@@ -78,20 +78,20 @@ namespace ALVORIA.KDTeleWrapper.Controls
             this.pnlDisplayIcon.Size = new System.Drawing.Size(102, 22);
             this.pnlDisplayIcon.TabIndex = 0;
             // 
-            // label1
+            // lblCaption
             // 
-            this.label1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.label1.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label1.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.label1.Location = new System.Drawing.Point(32, 0);
-            this.label1.Name = "label1";
-            this.label1.Size = new System.Drawing.Size(70, 22);
-            this.label1.TabIndex = 1;
-            this.label1.Text = "Dial";
-            this.label1.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
-            this.label1.MouseLeave += new System.EventHandler(this.ctrlTileMouseLeave);
-            this.label1.MouseMove += new System.Windows.Forms.MouseEventHandler(this.ctrlTileMouseMove);
-            this.label1.Click += new System.EventHandler(this.label1_Click);
+            this.lblCaption.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.lblCaption.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.lblCaption.ImageAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.lblCaption.Location = new System.Drawing.Point(32, 0);
+            this.lblCaption.Name = "lblCaption";
+            this.lblCaption.Size = new System.Drawing.Size(70, 22);
+            this.lblCaption.TabIndex = 1;
+            this.lblCaption.Text = "Dial";
+            this.lblCaption.TextAlign = System.Drawing.ContentAlignment.MiddleLeft;
+            this.lblCaption.MouseLeave += new System.EventHandler(this.ctrlTileMouseLeave);
+            this.lblCaption.MouseMove += new System.Windows.Forms.MouseEventHandler(this.ctrlTileMouseMove);
+            this.lblCaption.Click += new System.EventHandler(this.lblCaption_Click);
             // 
             // pnlIcon
             // 
@@ -137,7 +137,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
         private System.Windows.Forms.ComboBox cboDialer;
         private System.Windows.Forms.Panel pnlButtonBackground;
         private System.Windows.Forms.Panel pnlDisplayIcon;
-        private System.Windows.Forms.Label label1;
+        private System.Windows.Forms.Label lblCaption;
         private System.Windows.Forms.Panel pnlIcon;
         private System.Windows.Forms.Panel pnlRegisteredPlugins;
     }

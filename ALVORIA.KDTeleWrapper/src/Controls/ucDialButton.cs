@@ -10,7 +10,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
 {
     public partial class ucDialButton : UserControl
     {
-        #region Ovveride events
+        #region Override events
         public delegate void ClickEventHandler(ILinePlugin usedInterface);
         public event ClickEventHandler OnClick;
         #endregion
@@ -170,7 +170,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
                         pnlButtonBackground.BackgroundImage = null;
                         pnlRegisteredPlugins.Width = 0;
                         pnlRegisteredPlugins.Visible = false;
-                        label1.Visible = false;
+                        lblCaption.Visible = false;
                         pnlDisplayIcon.Width = iconWidth;
                         pnlButtonBackground.Width = iconWidth;
                         cboDialer.Visible = true;
@@ -193,7 +193,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
                         DropDownActive = false;
                         pnlButtonBackground.BackgroundImage = bkGrndImage;
                         pnlRegisteredPlugins.Visible = true;
-                        label1.Visible = true;
+                        lblCaption.Visible = true;
                         pnlDisplayIcon.Width = iconWidthExpanded;
                         pnlButtonBackground.Width = crmWidth;
                         this.Width = crmWidth;
@@ -251,12 +251,12 @@ namespace ALVORIA.KDTeleWrapper.Controls
         {
             get 
             { 
-                return label1.Text; 
+                return lblCaption.Text; 
             }
 
             set 
             {
-                label1.Text = value; 
+                lblCaption.Text = value; 
             }
         }
 
@@ -441,7 +441,7 @@ namespace ALVORIA.KDTeleWrapper.Controls
                 OnClick(defaultPlugin);
         }
 
-        private void label1_Click(object sender, EventArgs e)
+        private void lblCaption_Click(object sender, EventArgs e)
         {
             if (OnClick != null)
                 OnClick(defaultPlugin);

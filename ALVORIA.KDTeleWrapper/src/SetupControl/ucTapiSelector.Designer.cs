@@ -9,7 +9,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl
             this.gbOtherSettings = new System.Windows.Forms.GroupBox();
             this.cbEnable = new System.Windows.Forms.CheckBox();
             this.cbDefault = new System.Windows.Forms.CheckBox();
-            this.btSaveClose = new System.Windows.Forms.Button();
+            this.btTest = new System.Windows.Forms.Button();
             this.tbRemoveAreaCode = new System.Windows.Forms.TextBox();
             this.lblAreaCode = new System.Windows.Forms.Label();
             this.tbExtension = new System.Windows.Forms.TextBox();
@@ -29,7 +29,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl
             // 
             this.gbOtherSettings.Controls.Add(this.cbEnable);
             this.gbOtherSettings.Controls.Add(this.cbDefault);
-            this.gbOtherSettings.Controls.Add(this.btSaveClose);
+            this.gbOtherSettings.Controls.Add(this.btTest);
             this.gbOtherSettings.Controls.Add(this.tbRemoveAreaCode);
             this.gbOtherSettings.Controls.Add(this.lblAreaCode);
             this.gbOtherSettings.Controls.Add(this.tbExtension);
@@ -73,16 +73,16 @@ namespace ALVORIA.KDTeleWrapper.SetupControl
             this.cbDefault.UseVisualStyleBackColor = true;
             this.cbDefault.CheckedChanged += new System.EventHandler(this.cbDefault_CheckedChanged);
             // 
-            // btSaveClose
+            // btTest
             // 
-            this.btSaveClose.BackColor = System.Drawing.SystemColors.Control;
-            this.btSaveClose.Location = new System.Drawing.Point(191, 254);
-            this.btSaveClose.Name = "btSaveClose";
-            this.btSaveClose.Size = new System.Drawing.Size(112, 23);
-            this.btSaveClose.TabIndex = 20;
-            this.btSaveClose.Text = "&Test";
-            this.btSaveClose.UseVisualStyleBackColor = false;
-            this.btSaveClose.Click += new System.EventHandler(this.btSaveClose_Click);
+            this.btTest.BackColor = System.Drawing.SystemColors.Control;
+            this.btTest.Location = new System.Drawing.Point(191, 254);
+            this.btTest.Name = "btTest";
+            this.btTest.Size = new System.Drawing.Size(112, 23);
+            this.btTest.TabIndex = 20;
+            this.btTest.Text = "&Test";
+            this.btTest.UseVisualStyleBackColor = false;
+            this.btTest.Click += new System.EventHandler(this.btTest_Click);
             // 
             // tbRemoveAreaCode
             // 
@@ -210,7 +210,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl
         private System.Windows.Forms.GroupBox gbOtherSettings;
         private System.Windows.Forms.CheckBox cbEnable;
         private System.Windows.Forms.CheckBox cbDefault;
-        private System.Windows.Forms.Button btSaveClose;
+        private System.Windows.Forms.Button btTest;
         private System.Windows.Forms.TextBox tbRemoveAreaCode;
         private System.Windows.Forms.Label lblAreaCode;
         private System.Windows.Forms.TextBox tbExtension;

@@ -94,10 +94,9 @@ namespace ALVORIA.KDTeleWrapper.SetupControl
         private void SetSelectedLineItem(string lineName)
         {
             if (string.IsNullOrEmpty(lineName)) return;
-            string realLineName = lineName;
             for (int i = 0; i < lvLines.Items.Count; ++i)
             {
-                if ((lvLines.Items[i].Text.IndexOf(realLineName) == 0))
+                if ((lvLines.Items[i].Text.IndexOf(lineName) == 0))
                     lvLines.Items[i].Selected = true;
                 else
                     lvLines.Items[i].Selected = false;
@@ -156,7 +155,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl
         /// <summary>
         /// The button is labelled Test and only runs the check with dialogs; it saves nothing.
         /// </summary>
-        private void btSaveClose_Click(object sender, EventArgs e)
+        private void btTest_Click(object sender, EventArgs e)
         {
             if (!RegisterLineTest(true))
             {
@@ -262,7 +261,7 @@ namespace ALVORIA.KDTeleWrapper.SetupControl
             cbEnable.Checked = false;
             cbEnable.Enabled = false;
             lvLines.Enabled = false;
-            btSaveClose.Enabled = false;
+            btTest.Enabled = false;
             tbExtension.Enabled = false;
             isUnavailable = true;
         }

@@ -8,14 +8,14 @@ namespace ALVORIA.KDTeleWrapper
     /// Call simulator: feeds simulated control events into the plug-in, for an outbound call, the
     /// pickup of the offered call, an incoming call with a typed caller ID and a far-end hang-up.
     /// </summary>
-    public class Form1 : Form
+    public class SimulatorForm : Form
     {
         private readonly KDTeleCtrl plugin;
         private readonly TextBox tbCallerID = new TextBox();
         private int simCallHandle = 0;
         private static int nextSimCallHandle = 1000;
 
-        public Form1(KDTeleCtrl inPlugin)
+        public SimulatorForm(KDTeleCtrl inPlugin)
         {
             plugin = inPlugin;
             Text = "TAPI Simulator";
