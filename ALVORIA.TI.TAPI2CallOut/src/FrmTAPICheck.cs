@@ -76,11 +76,11 @@ namespace ALVORIA.TI.TAPI2CallOut{
 		private System.Windows.Forms.Label label6;
 		private System.Windows.Forms.Label label7;
 		private System.Windows.Forms.TextBox tbIncoming;
-		private System.Windows.Forms.Timer timer1;
+		private System.Windows.Forms.Timer tmrIncomingCall;
 		private System.Windows.Forms.Button btnSaveLog;
 		private System.Windows.Forms.Button btnClose;
 		private System.Windows.Forms.Panel panel2;
-		private System.Windows.Forms.TextBox textBox1;
+		private System.Windows.Forms.TextBox tbLog;
 		private System.Windows.Forms.CheckBox cbSendTest;
 		private System.Windows.Forms.Button btnFTPSend;
 		private System.Windows.Forms.RadioButton rbTapi3;
@@ -122,9 +122,9 @@ namespace ALVORIA.TI.TAPI2CallOut{
 
             // Test - Ebene ( Wrapper / OCX ) initialisieren
             if(rbTapi3.Checked)
-                testInstance = new KDTeleToolTest(textBox1);
+                testInstance = new KDTeleToolTest(tbLog);
             else
-                testInstance = new TAPI2Test(textBox1);
+                testInstance = new TAPI2Test(tbLog);
 
             // Tests hinzufügen
             this.AddTests();
@@ -141,19 +141,19 @@ namespace ALVORIA.TI.TAPI2CallOut{
 		/// fügt die einzelnen Tests dem UserControl hinzu
 		/// </summary>
 		private void AddTests(){
-            // The order of AddItem calls fixes the item indices that BeginTapiTest and timer1_Tick
-            // pass to RunTests and use for button visibility: 0 connect, 1 lines, 2 line, 3
-            // settings, 4 incoming, 5 translate, 6 call. Inserting or reordering an item shifts
-            // all of them.
-            this.ucCheckItemContainer1.AddItem("Connect with TAPI", (object) testInstance,"CreateTapi2Wrapper");
-            this.ucCheckItemContainer1.AddItem("Check for Lines TAPI", (object) testInstance, "CheckTAPI2LinesFound");
-            this.ucCheckItemContainer1.AddItem("Connect to Line", (object)testInstance, "CreateTapi2Line");
-            this.ucCheckItemContainer1.AddItem("Retrieve Windows Settings", (object)testInstance, "CheckTelephonieSettings");
+            // The order of AddItem calls fixes the item indices that BeginTapiTest and
+            // tmrIncomingCall_Tick pass to RunTests and use for button visibility: 0 connect, 1
+            // lines, 2 line, 3 settings, 4 incoming, 5 translate, 6 call. Inserting or reordering
+            // an item shifts all of them.
+            this.ucCheckItemContainer1.AddItem("Connect with TAPI", testInstance,"CreateTapi2Wrapper");
+            this.ucCheckItemContainer1.AddItem("Check for Lines TAPI", testInstance, "CheckTAPI2LinesFound");
+            this.ucCheckItemContainer1.AddItem("Connect to Line", testInstance, "CreateTapi2Line");
+            this.ucCheckItemContainer1.AddItem("Retrieve Windows Settings", testInstance, "CheckTelephonieSettings");
             // Items 4 and 5 run DummyTest. The real work of these steps is done by the form:
-            // timer1_Tick waits for the call, and BeginTapiTest translates the number.
-            this.ucCheckItemContainer1.AddItem("Have someone call you",(object) testInstance, "DummyTest");
-            this.ucCheckItemContainer1.AddItem("Translate Number",(object) testInstance, "DummyTest");
-            this.ucCheckItemContainer1.AddItem("Create outbound call",(object)testInstance,"RunCallOut");
+            // tmrIncomingCall_Tick waits for the call, and BeginTapiTest translates the number.
+            this.ucCheckItemContainer1.AddItem("Have someone call you",testInstance, "DummyTest");
+            this.ucCheckItemContainer1.AddItem("Translate Number",testInstance, "DummyTest");
+            this.ucCheckItemContainer1.AddItem("Create outbound call",testInstance,"RunCallOut");
         }
 		#endregion constructor/init
 		#region dispose
@@ -191,7 +191,7 @@ namespace ALVORIA.TI.TAPI2CallOut{
             this.pnlTop = new System.Windows.Forms.Panel();
             this.pnlDetailRight = new System.Windows.Forms.Panel();
             this.groupBox2 = new System.Windows.Forms.GroupBox();
-            this.textBox1 = new System.Windows.Forms.TextBox();
+            this.tbLog = new System.Windows.Forms.TextBox();
             this.panel2 = new System.Windows.Forms.Panel();
             this.btnFTPSend = new System.Windows.Forms.Button();
             this.cbSendTest = new System.Windows.Forms.CheckBox();
@@ -222,7 +222,7 @@ namespace ALVORIA.TI.TAPI2CallOut{
             this.lvLines = new System.Windows.Forms.ListView();
             this.columnHeader1 = new System.Windows.Forms.ColumnHeader();
             this.pnlTopSpacer1 = new System.Windows.Forms.Panel();
-            this.timer1 = new System.Windows.Forms.Timer(this.components);
+            this.tmrIncomingCall = new System.Windows.Forms.Timer(this.components);
             this.pnlCenter.SuspendLayout();
             ((System.ComponentModel.ISupportInitialize)(this.pictureBox1)).BeginInit();
             this.panel1.SuspendLayout();
@@ -366,7 +366,7 @@ namespace ALVORIA.TI.TAPI2CallOut{
             // 
             // groupBox2
             // 
-            this.groupBox2.Controls.Add(this.textBox1);
+            this.groupBox2.Controls.Add(this.tbLog);
             this.groupBox2.Controls.Add(this.panel2);
             this.groupBox2.Controls.Add(this.pnlTopSpacer3);
             this.groupBox2.Dock = System.Windows.Forms.DockStyle.Fill;
@@ -378,16 +378,16 @@ namespace ALVORIA.TI.TAPI2CallOut{
             this.groupBox2.TabStop = false;
             this.groupBox2.Text = "Log-Information";
             // 
-            // textBox1
+            // tbLog
             // 
-            this.textBox1.Dock = System.Windows.Forms.DockStyle.Fill;
-            this.textBox1.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.textBox1.Location = new System.Drawing.Point(3, 25);
-            this.textBox1.Multiline = true;
-            this.textBox1.Name = "textBox1";
-            this.textBox1.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
-            this.textBox1.Size = new System.Drawing.Size(399, 317);
-            this.textBox1.TabIndex = 4;
+            this.tbLog.Dock = System.Windows.Forms.DockStyle.Fill;
+            this.tbLog.Font = new System.Drawing.Font("Verdana", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.tbLog.Location = new System.Drawing.Point(3, 25);
+            this.tbLog.Multiline = true;
+            this.tbLog.Name = "tbLog";
+            this.tbLog.ScrollBars = System.Windows.Forms.ScrollBars.Vertical;
+            this.tbLog.Size = new System.Drawing.Size(399, 317);
+            this.tbLog.TabIndex = 4;
             // 
             // panel2
             // 
@@ -686,10 +686,10 @@ namespace ALVORIA.TI.TAPI2CallOut{
             this.pnlTopSpacer1.Size = new System.Drawing.Size(786, 8);
             this.pnlTopSpacer1.TabIndex = 1;
             // 
-            // timer1
+            // tmrIncomingCall
             // 
-            this.timer1.Interval = 1000;
-            this.timer1.Tick += new System.EventHandler(this.timer1_Tick);
+            this.tmrIncomingCall.Interval = 1000;
+            this.tmrIncomingCall.Tick += new System.EventHandler(this.tmrIncomingCall_Tick);
             // 
             // FrmTAPICheck
             // 
@@ -780,8 +780,8 @@ namespace ALVORIA.TI.TAPI2CallOut{
 		/// </summary>
 		private void BeginTapiTest() {
 			// This is the state machine for the single Start/Continue button. Stages go 0, 1, 20,
-			// 21, 2, 3, 4. Stage 21 is set only by timer1_Tick. Stage 4 has no branch, so clicks
-			// after a successful call do nothing.
+			// 21, 2, 3, 4. Stage 21 is set only by tmrIncomingCall_Tick. Stage 4 has no branch, so
+			// clicks after a successful call do nothing.
 			bool result=true;
 
 			if(this.stage==0) {
@@ -846,14 +846,14 @@ namespace ALVORIA.TI.TAPI2CallOut{
 					this.pnlAlert.Visible=true;
 				}
 			} else if(stage==20) {
-				// The test instance writes the caller data into tbIncoming, and timer1 polls that
-				// text box once per second. Pressing Continue again in stage 20 calls
+				// The test instance writes the caller data into tbIncoming, and tmrIncomingCall polls
+				// that text box once per second. Pressing Continue again in stage 20 calls
 				// UpdateCallInfo again and restarts the timer.
 				testInstance.IncomingReport=tbIncoming;
 				this.pnlAlert.Visible=true;
 				this.lblAlert.Text="Waiting for call...";
 				testInstance.UpdateCallInfo();
-				timer1.Start();
+				tmrIncomingCall.Start();
 			} else if(stage==21) {
 				((ucCheckItem)ucCheckItemContainer1.Items[4]).IsButtonVisible=false;
 				((ucCheckItem)ucCheckItemContainer1.Items[5]).IsButtonVisible=true;
@@ -929,7 +929,7 @@ namespace ALVORIA.TI.TAPI2CallOut{
                 sFileName = sFileName.Replace(">", "_");
 
                 // The whole visible log text is uploaded as it stands at this moment.
-                ftp.UploadContent(textBox1.Text, sFileName, false);
+                ftp.UploadContent(tbLog.Text, sFileName, false);
                 ftp.CloseConnection();
 
                 MessageBox.Show("Data submitted!");
@@ -952,7 +952,7 @@ namespace ALVORIA.TI.TAPI2CallOut{
 		/// <summary>
 		/// Timer-event-handler zum detektieren eingehender Anrufe
 		/// </summary>
-		private void timer1_Tick(object sender, System.EventArgs e) {
+		private void tmrIncomingCall_Tick(object sender, System.EventArgs e) {
 			// A non-empty tbIncoming means a call arrived. The stage moves to 21, but the user
 			// must press Continue again to advance to number entry.
 			if(this.tbIncoming.Text != null && this.tbIncoming.Text != string.Empty) {
@@ -961,7 +961,7 @@ namespace ALVORIA.TI.TAPI2CallOut{
 				this.pnlAlert.Visible=true;
 				this.lblAlert.Text="Received call from "+this.tbIncoming.Text;
 				// The timer is stopped here so the step runs once per call.
-				this.timer1.Stop();
+				this.tmrIncomingCall.Stop();
 			}
 		}
 		
@@ -974,7 +974,7 @@ namespace ALVORIA.TI.TAPI2CallOut{
 				savePath+="\\log.txt";
 				// CreateText overwrites any existing log.txt in the startup folder.
 				using System.IO.StreamWriter sw = System.IO.File.CreateText(savePath);
-				sw.Write(this.textBox1.Text);
+				sw.Write(this.tbLog.Text);
 				sw.Close();
                 if (UIController.Instance.DebugMode) UIController.Instance.DebugMsg("[SAVE] File saved in " + savePath);
             } catch(Exception ex) {
@@ -1034,10 +1034,10 @@ namespace ALVORIA.TI.TAPI2CallOut{
 			// Only rbTapi2 has this handler. Because both radio buttons share a panel, one checked
 			// change fires it whichever button the user clicks.
 			if(this.rbTapi3.Checked) {
-				this.testInstance=new KDTeleToolTest(textBox1);
+				this.testInstance=new KDTeleToolTest(tbLog);
 				this.cbPauseAfterLocalLoop.Enabled=true;
 			}  else {
-                this.testInstance=new TAPI2Test(textBox1);
+                this.testInstance=new TAPI2Test(tbLog);
 				this.cbPauseAfterLocalLoop.Enabled=false;
 			}
 			// Each item took the old instance when AddItem ran, so all of them must be repointed

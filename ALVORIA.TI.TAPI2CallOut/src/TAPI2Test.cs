@@ -40,13 +40,13 @@ namespace ALVORIA.TI.TAPI2CallOut
         public override TextBox IncomingReport
         {
             get { return incomingReport; }
-            set { incomingReport = (TextBox)value; }
+            set { incomingReport = value; }
         }
 
         public override string CallNumber
         {
             get { return callNumber; }
-            set { callNumber = (string)value; }
+            set { callNumber = value; }
         }
         #endregion props
 

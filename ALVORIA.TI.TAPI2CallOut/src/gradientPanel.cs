@@ -12,8 +12,8 @@ namespace ALVORIA.TI.TAPI2CallOut
  public class gradientPanel : System.Windows.Forms.Panel
  {
   #region Members
-  private Color gradColor1 = Color.White;
-  private Color gradColor2 = Color.White;
+  private Color gradientStart = Color.White;
+  private Color gradientEnd = Color.White;
 
   private System.ComponentModel.IContainer components = null;
   #endregion
@@ -39,22 +39,22 @@ namespace ALVORIA.TI.TAPI2CallOut
   {
    get
    {
-    return gradColor2;
+    return gradientEnd;
    }
    set
    {
-    gradColor2 = value;
+    gradientEnd = value;
    }
   }
   public Color GradientStart
   {
    get
    {
-    return gradColor1;
+    return gradientStart;
    }
    set
    {
-    gradColor1 = value;
+    gradientStart = value;
    }
   }
   #endregion
@@ -65,13 +65,13 @@ namespace ALVORIA.TI.TAPI2CallOut
 
    // if colors the same then just color background
    // instead of gradient
-   if(gradColor1.ToArgb() == gradColor2.ToArgb())
+   if(gradientStart.ToArgb() == gradientEnd.ToArgb())
     return;
 
    // Draw gradient
    using LinearGradientBrush br = new LinearGradientBrush(
-    this.ClientRectangle, gradColor1,
-    gradColor2, (float)0.0, false);
+    this.ClientRectangle, gradientStart,
+    gradientEnd, 0f, false);
 
    pe.Graphics.FillRectangle(br, this.ClientRectangle);
   }

@@ -13,20 +13,17 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
     internal static ResourceManager rm = new ResourceManager("ALVORIA.TI.TAPI2CallOut.Type", Assembly.GetExecutingAssembly());
     public static string GetRessourceString(string strName)
     {
-      string instr = rm.GetString(strName);
-      return instr;
+      return rm.GetString(strName);
     }
 
     public static Image GetRessourceImage(string strName)
     {
-      Image imgOut = (Image)rm.GetObject(strName);
-      return imgOut;
+      return (Image)rm.GetObject(strName);
     }
 
     public static Icon GetRessourceIcon(string strName)
     {
-      Icon icnOut = (Icon)rm.GetObject(strName);
-      return icnOut;
+      return (Icon)rm.GetObject(strName);
     }
 
     public static Icon GetEmbeddedIcon(string inName)
@@ -43,8 +40,7 @@ namespace ALVORIA.TI.TAPI2CallOut.Controller
         }
       if (!found) return null;
       // Asks for the 16x16 image inside the icon file.
-      Icon retVal = new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(reqName), 16, 16);
-      return retVal;
+      return new Icon(Assembly.GetExecutingAssembly().GetManifestResourceStream(reqName), 16, 16);
     }
   }
 }
